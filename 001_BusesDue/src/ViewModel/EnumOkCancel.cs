@@ -1,0 +1,9 @@
+namespace BusesDue.ViewModel {
+	/// <summary>
+	/// Which button closed a confirmation prompt.
+	/// </summary>
+	public enum EnumOkCancel {
+		Ok,
+		Cancel
+	}
+}

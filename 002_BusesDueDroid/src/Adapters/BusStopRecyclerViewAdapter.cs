@@ -1,0 +1,93 @@
+using Android.Content;
+using Android.Util;
+using Android.Views;
+using AndroidX.RecyclerView.Widget;
+using BusesDue.ViewModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BusesDue.Droid.Adapters
+{
+    /// <summary>
+    /// Lists bus stops and raises OnItemClick with the tapped stop.
+    /// </summary>
+    public class BusStopRecyclerViewAdapter : RecyclerView.Adapter
+    {
+        public event ItemClick OnItemClick;
+        public delegate void ItemClick(IBusStop stop);
+
+        private readonly bool _selectableItemBackground;
+        protected readonly Context _context;
+        /// <summary>
+        /// The adapter keeps the caller's list. Changes to it need a notify call to show.
+        /// </summary>
+        protected readonly List<IBusStop> _items;
+
+        public BusStopRecyclerViewAdapter(Context context, List<IBusStop> items, bool selectableItemBackground = true)
+        {
+            _context = context;
+            _items = items;
+            _selectableItemBackground = selectableItemBackground;
+        }
+
+        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        {
+            int layoutId = Resource.Layout.bus_stop_list_child;
+
+            View itemView = LayoutInflater.From(parent.Context).Inflate(layoutId, parent, false);
+
+            var holder = new BusStopRecyclerViewAdapterViewHolder(itemView);
+
+            // One handler per holder reads the current adapter position at tap time, so recycled
+            // holders report the right stop.
+            holder.ParentView.Click += delegate
+            {
+                var position = holder.AdapterPosition;
+                // The position can be -1 or stale during layout changes, so taps outside the list
+                // range are ignored.
+                if (position >= 0 && position < _items.Count)
+                    OnItemClick?.Invoke(_items[position]);
+            };
+
+            return holder;
+        }
+
+        public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
+        {
+            var item = _items[position];
+
+            var viewHolder2 = viewHolder as BusStopRecyclerViewAdapterViewHolder;
+
+            viewHolder2.txtBusStopName.Text = item.Name;
+            viewHolder2.txtBusesCalling.Text = item.BusesCalling;
+
+            if (!string.IsNullOrEmpty(item.Towards))
+            {
+                viewHolder2.txtTowards.Text = string.Format(_context.Resources.GetString(Resource.String.TowardsFormatted), item.Towards);
+                viewHolder2.txtTowards.Visibility = ViewStates.Visible;
+            }
+            else
+            {
+                viewHolder2.txtTowards.Visibility = ViewStates.Gone;
+            }
+
+            // An empty letter leaves the recycled view's previous text, so a stop can show another
+            // stop's letter.
+            if (!string.IsNullOrEmpty(item.Letter))
+            {
+                viewHolder2.txtStopLetter.Text = item.Letter;
+            }
+
+            if (_selectableItemBackground)
+            {
+                TypedValue typedValue = new TypedValue();
+                // Resolves the theme's ripple drawable so rows show touch feedback.
+                _context.Theme.ResolveAttribute(Android.Resource.Attribute.SelectableItemBackground, typedValue, true);
+                viewHolder2.ParentView.SetBackgroundResource(typedValue.ResourceId);
+            }
+        }
+
+        public override int ItemCount => _items.Count;
+    }
+}

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using Android.Content;
+using Android.OS;
+using Android.Text;
+using Android.Views;
+using Android.Widget;
+
+using AndroidX.Core.Content;
+using AndroidX.Core.Widget;
+using AndroidX.RecyclerView.Widget;
+
+using BusesDue.ViewModel;
+
+namespace BusesDue.Droid.Adapters
+{
+    /// <summary>
+    /// Adapter for favourite stops that switches between a read-only name label and an editable
+    /// name with reorder arrows, fixed by the edit mode given at construction.
+    /// </summary>
+    public class FavouritesRecyclerViewAdapter : BusStopRecyclerViewAdapter
+    {
+        public delegate void MoveItemUp(BusStopVm stop);
+        public delegate void MoveItemDown(BusStopVm stop);
+
+        public bool EditMode { get; private set; }
+
+        public event MoveItemUp OnMoveItemUp;
+        public event MoveItemDown OnMoveItemDown;
+
+        public FavouritesRecyclerViewAdapter(Context context, List<BusStopVm> items, bool editMode)
+            : base(context, items.Cast<IBusStop>().ToList(), !editMode)
+        {
+            EditMode = editMode;
+        }
+
+        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        {
+            var layout = Resource.Layout.FavouritesRecyclerViewRow;
+
+            var view = LayoutInflater.From(parent.Context).Inflate(layout, parent, false);
+            return new FavouritesRecyclerViewAdapterViewHolder(view);
+        }
+
+        public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
+        {
+            base.OnBindViewHolder(viewHolder, position);
+            // The cast holds because the constructor only ever passes BusStopVm items to the base
+            // list.
+            var item = (BusStopVm)_items[position];
+            var vh = viewHolder as FavouritesRecyclerViewAdapterViewHolder;
+
+            if (EditMode)
+            {
+                vh.ivMoveUp.Visibility = ViewStates.Visible;
+                vh.ivMoveDown.Visibility = ViewStates.Visible;
+                vh.etBusStopName.Visibility = ViewStates.Visible;
+                vh.txtBusStopName.Visibility = ViewStates.Gone;
+
+                vh.etBusStopName.Text = item.CustomName;
+                // The handler writes straight into the view model, so edits land on
+                // item.CustomName as they are typed.
+                vh.etBusStopName.TextChanged += (sender, e) =>
+                {
+                    item.CustomName = e.Text.ToString();
+                };
+
+                // Both arrows pass the bound item rather than the position, so listeners find the
+                // stop themselves.
+                vh.ivMoveUp.Click += (sender, e) => OnMoveItemUp?.Invoke(item);
+                vh.ivMoveDown.Click += (sender, e) => OnMoveItemDown?.Invoke(item);
+            }
+            else
+            {
+                vh.ivMoveUp.Visibility = ViewStates.Gone;
+                vh.ivMoveDown.Visibility = ViewStates.Gone;
+                vh.etBusStopName.Visibility = ViewStates.Gone;
+                vh.txtBusStopName.Visibility = ViewStates.Visible;
+
+                vh.txtBusStopName.Text = item.Name;
+            }
+
+            // Style and colour are reapplied after base binding on every bind, so this appearance
+            // wins over whatever the base set.
+            TextViewCompat.SetTextAppearance(vh.txtBusStopName, Resource.Style.TextAppearance_AppCompat_Title);
+            vh.txtBusStopName.SetTextColor(ContextCompat.GetColorStateList(_context, Resource.Color.colorApplicationTextColour));
+        }
+    }
+}
