@@ -3,7 +3,7 @@ namespace BusesDue.ViewModel
     /// <summary>
     /// Encapsulates data to display a bus route and destination.
     /// </summary>
-    public class BusInfoVmBase : LamaApps.Library.ViewModel.PropertyChangedBase
+    public class BusInfoVmBase : CalraLor.Library.ViewModel.PropertyChangedBase
     {
         #region Private Properties
 

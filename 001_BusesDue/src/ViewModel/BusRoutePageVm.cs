@@ -1,6 +1,6 @@
 using BusesDue.DataModel;
-using LamaApps.Library.Common;
-using LamaApps.Library.ServiceAgents;
+using CalraLor.Library.Common;
+using CalraLor.Library.ServiceAgents;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 using BusesDue.DataModel;
-using LamaApps.Library.ViewModel;
+using CalraLor.Library.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

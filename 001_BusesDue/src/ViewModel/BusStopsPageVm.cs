@@ -1,7 +1,6 @@
 using BusesDue.DataModel;
 using BusesDue.ServiceAgents;
 using BusesDue.ServiceAgents.DataSources.Responses;
-using BusesDue.Utils;
 using CalraLor.Library.Common;
 using CalraLor.Library.ServiceAgents;
 using Plugin.Geolocator.Abstractions;

@@ -201,7 +201,7 @@ namespace BusesDue.ViewModel
 
 
             // Check for errors
-            if (busRouteResponse.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Error)
+            if (busRouteResponse.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Failure)
             {
                 BusRoutesIsBusy = false;
                 StatusMessage = "";
@@ -332,7 +332,7 @@ namespace BusesDue.ViewModel
 
 
             // Check for errors
-            if (busStopAndArrivalTimesResponse.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Error)
+            if (busStopAndArrivalTimesResponse.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Failure)
             {
                 BusStopAndArrivalTimesIsBusy = false;
                 StatusMessage = "";
@@ -383,14 +383,6 @@ namespace BusesDue.ViewModel
             Loaded = true;
 
             OnLoadBusStopAndArrivalTimesComplete?.Invoke();
-        }
-
-        public void StartOrUpdateLiveTiles()
-        {
-            if (EnableLiveTiles)
-            {
-                _busesDueService.StartOrUpdateLiveTiles();
-            }
         }
 
         /// <summary>
@@ -503,7 +495,7 @@ namespace BusesDue.ViewModel
             BusesDue.ServiceAgents.DataSources.Responses.BusArrivalResponse busArrivalTimesResponse = await _busesDueService.GetBusArrivalTimesAsync(NaptanId);
 
             // Check for errors
-            if (busArrivalTimesResponse.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Error)
+            if (busArrivalTimesResponse.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Failure)
             {
                 ArrivalTimesIsBusy = false;
                 StatusMessage = "";

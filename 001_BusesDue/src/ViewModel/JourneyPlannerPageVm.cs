@@ -1,8 +1,8 @@
 using BusesDue.DataModel;
 using BusesDue.ServiceAgents;
-using LamaApps.Library.Common;
-using LamaApps.Library.ServiceAgents;
-using LamaApps.Library.ViewModel;
+using CalraLor.Library.Common;
+using CalraLor.Library.ServiceAgents;
+using CalraLor.Library.ViewModel;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System.Collections.ObjectModel;
@@ -315,7 +315,7 @@ namespace BusesDue.ViewModel
 
             StopSearchResultList.Clear();
 
-            if (response.Result == LamaApps.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Success)
+            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Success)
             {
                 foreach (var o in response.SearchResults)
                     StopSearchResultList.Add(new SearchResult(o.Text, o.Value, o.Latitude, o.Longitude));
@@ -363,7 +363,7 @@ namespace BusesDue.ViewModel
 
             AddressSearchResultList.Clear();
 
-            if (response.Result == LamaApps.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Success)
+            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Success)
             {
                 foreach (var o in response.SearchResults)
                     AddressSearchResultList.Add(new SearchResult(o.Text, o.Value, o.Latitude, o.Longitude));

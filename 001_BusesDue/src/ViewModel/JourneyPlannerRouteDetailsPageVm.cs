@@ -1,7 +1,7 @@
 using BusesDue.ServiceAgents;
-using LamaApps.Library.Common;
-using LamaApps.Library.ServiceAgents;
-using LamaApps.Library.ViewModel;
+using CalraLor.Library.Common;
+using CalraLor.Library.ServiceAgents;
+using CalraLor.Library.ViewModel;
 
 namespace BusesDue.ViewModel
 {

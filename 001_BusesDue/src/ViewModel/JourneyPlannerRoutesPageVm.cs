@@ -1,8 +1,8 @@
 using BusesDue.DataModel;
 using BusesDue.ServiceAgents;
-using LamaApps.Library.Common;
-using LamaApps.Library.ServiceAgents;
-using LamaApps.Library.ViewModel;
+using CalraLor.Library.Common;
+using CalraLor.Library.ServiceAgents;
+using CalraLor.Library.ViewModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -54,9 +54,9 @@ namespace BusesDue.ViewModel
 
             var response = await _busesDueService.GetJourneysAsync(from, to, modeOfTransport, isDeparting, dateTimeOffset);
 
-            // Only Fail is treated as an error. On failure the previous JourneyList is left as it
+            // Only Failure is treated as an error. On failure the previous JourneyList is left as it
             // was.
-            if (response.Result == LamaApps.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Fail)
+            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Failure)
             {
                 IsBusy = false;
                 StatusMessage = "";

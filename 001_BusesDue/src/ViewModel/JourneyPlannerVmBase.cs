@@ -1,6 +1,6 @@
 using BusesDue.ServiceAgents;
-using LamaApps.Library.Common;
-using LamaApps.Library.ServiceAgents;
+using CalraLor.Library.Common;
+using CalraLor.Library.ServiceAgents;
 
 namespace BusesDue.ViewModel
 {

@@ -1,4 +1,4 @@
-using LamaApps.Library.ViewModel;
+using CalraLor.Library.ViewModel;
 
 namespace BusesDue.ViewModel
 {

@@ -1,5 +1,5 @@
-using LamaApps.Library.ServiceAgents;
-using LamaApps.Library.ViewModel;
+using CalraLor.Library.ServiceAgents;
+using CalraLor.Library.ViewModel;
 
 namespace BusesDue.ViewModel
 {

@@ -73,7 +73,7 @@ namespace BusesDue.ViewModel
             IsBusyNow = true;
             var response = await _busesDueService.LoadLineStatuses(false);
 
-            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Error)
+            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Failure)
             {
                 IsBusyNow = false;
                 StatusMessage = "";
@@ -120,7 +120,7 @@ namespace BusesDue.ViewModel
             IsBusyWeekend = true;
             var response = await _busesDueService.LoadLineStatuses(true);
 
-            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Error)
+            if (response.Result == CalraLor.Library.ServiceAgents.DataSources.Responses.EnumResponseResult.Failure)
             {
                 IsBusyWeekend = false;
                 StatusMessage = "";

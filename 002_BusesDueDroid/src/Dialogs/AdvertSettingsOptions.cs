@@ -8,7 +8,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using BusesDue.Droid.Common;
 using BusesDue.Droid.ViewModel;
-using LamaApps.Library.Common;
+using CalraLor.Library.Common;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
 namespace BusesDue.Droid.Dialogs
@@ -21,7 +21,7 @@ namespace BusesDue.Droid.Dialogs
     {
         readonly BusesDue.ServiceAgents.ILicenseService _licenseService = ViewModelLocator._licenseService;
         readonly IStorageHelper _storageService = ViewModelLocator._storageService;
-        readonly LamaApps.Library.ServiceAgents.IAnalyticsService _analyticsService = ViewModelLocator._analyticsService;
+        readonly CalraLor.Library.ServiceAgents.IAnalyticsService _analyticsService = ViewModelLocator._analyticsService;
 
         RadioButton _seeRelevantRadioButton;
         RadioButton _seeNonRelevantRadioButton;

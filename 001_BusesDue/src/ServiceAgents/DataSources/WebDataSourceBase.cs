@@ -16,7 +16,7 @@ namespace BusesDue.ServiceAgents.DataSources
             _analyticsService = analyticsService;
         }
 
-        public string BaseUrl => "https://api.example/BusesDueWebAPI_Test";
+        public string BaseUrl => Environment.GetEnvironmentVariable("BUSESDUE_API_URL") ?? "https://api.example/BusesDueWebAPI_Test";
 
         /// <summary>
         /// Never throws for request or server errors; every outcome comes back as a T with Result

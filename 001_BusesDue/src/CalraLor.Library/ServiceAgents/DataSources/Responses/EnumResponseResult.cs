@@ -1,0 +1,8 @@
+namespace CalraLor.Library.ServiceAgents.DataSources.Responses
+{
+    public enum EnumResponseResult
+    {
+        Success,
+        Failure
+    }
+}
