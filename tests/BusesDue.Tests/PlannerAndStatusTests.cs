@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using BusesDue.DataModel;
+using BusesDue.ViewModel;
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
+using Xunit;
+
+namespace BusesDue.Tests
+{
+    [Collection("api")]
+    public class PlannerAndStatusTests
+    {
+        [Fact]
+        public async Task PlannerAsksForEachMissingChoiceInTurn()
+        {
+            var p = new AppParts();
+            GeolocatorImplementation.DevicePosition = new Position(51.52495, -0.2142);
+            var vm = new JourneyPlannerPageVm(p.Service, p.Storage, p.Analytics);
+            var centred = new Inbox<bool>();
+            vm.OnCenterMap += () => centred.Put(true);
+
+            vm.Load();
+            await centred.Next();
+            Assert.Equal(new[] { 5, 4 }, vm.ModeOfTransportList.Where(m => m.IsChecked).Select(m => m.Id));
+            Assert.Equal(("Tfl", true, DateTime.Today), (vm.DataSourceProvider, vm.Departing, vm.Date.Date));
+
+            Assert.False(await vm.IsValid());
+            Assert.Equal("Select a place to depart from.", vm.StatusMessage);
+
+            vm.SelectingPlaceDirection = EnumDirection.From;
+            vm.SetLocation();
+            Assert.Equal(("My location", "coord", "51.52495,-0.2142"), (vm.From.Description, vm.From.Type, vm.From.Id));
+            Assert.False(await vm.IsValid());
+            Assert.Equal("Select a place to go to.", vm.StatusMessage);
+
+            vm.SelectingPlaceDirection = EnumDirection.To;
+            vm.SetLocation("Paddington Basin", 51.51862, -0.17533);
+            foreach (var mode in vm.ModeOfTransportList)
+                mode.IsChecked = false;
+            Assert.False(await vm.IsValid());
+            Assert.Equal("Select your modes of transport.", vm.StatusMessage);
+
+            vm.ModeOfTransportList.First(m => m.Name == "Bus").IsChecked = true;
+            Assert.True(await vm.IsValid());
+            vm.ChangeDirections();
+            Assert.Equal(("Paddington Basin", "My location"), (vm.From.Description, vm.To.Description));
+        }
+
+        [Fact]
+        public async Task PlannerFindsStopsAndAddressesForItsPlaces()
+        {
+            var p = new AppParts();
+            var vm = new JourneyPlannerPageVm(p.Service, p.Storage, p.Analytics);
+            var stops = new JourneyPlannerStopAdapterVm(vm);
+            var addresses = new JourneyPlannerAddressAdapterVm(vm);
+            var done = new Inbox<bool>();
+            stops.OnSearchComplete = () => done.Put(true);
+
+            stops.Search("paddington", false);
+            await done.Next();
+            Assert.Equal(new[] { "Paddington Station (L) towards Marble Arch", "Paddington Station (M) towards Westbourne Park" }, stops.SearchResultList.Select(r => r.Text));
+            Assert.Equal("Select a stop.", vm.StatusMessage);
+            vm.SelectingPlaceDirection = EnumDirection.From;
+            stops.SetResult(stops.SearchResultList[0]);
+            Assert.Equal(("stop", "490010776E", "Paddington Station (L) towards Marble Arch"), (vm.From.Type, vm.From.Id, vm.From.Description));
+
+            stops.OnSearchComplete = null;
+            addresses.OnSearchComplete = () => done.Put(true);
+            addresses.Search("Portobello", false);
+            await done.Next();
+            var market = Assert.Single(addresses.SearchResultList);
+            Assert.Equal("Select an address.", vm.StatusMessage);
+            vm.SelectingPlaceDirection = EnumDirection.To;
+            addresses.SetResult(market);
+            Assert.Equal(("locator", "51.51553,-0.20509", 51.51553), (vm.To.Type, vm.To.Id, vm.To.Lat));
+
+            addresses.Search("Atlantis", true);
+            await done.Next();
+            Assert.Empty(addresses.SearchResultList);
+            Assert.Equal("Unable to find any results.", vm.StatusMessage);
+        }
+
+        [Fact]
+        public async Task JourneysAreListedForTheChosenPlacesModesAndTime()
+        {
+            var p = new AppParts();
+            var planner = new JourneyPlannerPageVm(p.Service, p.Storage, p.Analytics);
+            planner.SelectingPlaceDirection = EnumDirection.From;
+            planner.SetLocation("Kensal Rise", 51.53452, -0.21962);
+            planner.SelectingPlaceDirection = EnumDirection.To;
+            planner.SetStop(new SearchResult("Notting Hill Gate Station (G)", "490010213S", 51.50918, -0.1968));
+            var when = new DateTimeOffset(2024, 3, 4, 0, 0, 0, TimeSpan.Zero).Add(new TimeSpan(8, 0, 0));
+            var vm = new JourneyPlannerRoutesPageVm(p.Service, p.Storage, p.Analytics);
+            var loaded = new Inbox<string>();
+            vm.OnLoadJourneysComplete += loaded.Put;
+
+            vm.LoadJourneys(planner.From, planner.To, new List<int> { 5, 4 }, true, when);
+            Assert.Null(await loaded.Next());
+
+            Assert.Equal("Select a journey.", vm.StatusMessage);
+            Assert.Equal(new[] { "08:00", "08:08", "08:16" }, vm.JourneyList.Select(j => j.From.Time));
+            var first = vm.JourneyList[0];
+            Assert.Equal(("Kensal Rise Station", "Notting Hill Gate Station", "08:09", "00:09"), (first.From.Name, first.To.Name, first.To.Time, first.Duration));
+            Assert.Equal("Bus 52 towards Notting Hill Gate Station", first.JourneyPartsEnd.Description);
+
+            vm.LoadJourneys(planner.From, planner.To, new List<int> { 2 }, true, when);
+            Assert.Null(await loaded.Next());
+            Assert.Empty(vm.JourneyList);
+        }
+
+        [Fact]
+        public async Task LineStatusesLoadForNowAndTheWeekend()
+        {
+            var p = new AppParts();
+            var vm = new TransportStatusPageVm(p.Service, p.Analytics);
+            var now = new Inbox<string>();
+            var weekend = new Inbox<string>();
+            vm.OnLineStatusesNowComplete += now.Put;
+            vm.OnLineStatusesWeekendComplete += weekend.Put;
+
+            vm.LoadLineStatusesNow();
+            vm.LoadLineStatusesWeekend();
+            Assert.Null(await now.Next());
+            Assert.Null(await weekend.Next());
+
+            string Status(Dictionary<string, List<LineStatus>> statuses, string line) => statuses["Tube"].Single(l => l.Id == line).Statuses[0].Description;
+            Assert.Equal(11, vm.LineStatusesNow["Tube"].Count);
+            Assert.Equal(("Severe Delays", "Good Service"), (Status(vm.LineStatusesNow, "hammersmith-city"), Status(vm.LineStatusesNow, "circle")));
+            Assert.Equal(("Planned Closure", "Part Closure"), (Status(vm.LineStatusesWeekend, "hammersmith-city"), Status(vm.LineStatusesWeekend, "circle")));
+            Assert.False(vm.IsBusyNow || vm.IsBusyWeekend);
+        }
+    }
+}
