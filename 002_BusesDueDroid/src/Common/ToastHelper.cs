@@ -8,9 +8,9 @@ namespace BusesDue.Droid.Common
     /// <summary>
     /// Shows toasts near the top of the screen on whichever activity is current.
     /// </summary>
-    class ToastHelper
+    static class ToastHelper
     {
-        public static void ShowTop(string statusMessage, ToastLength toastLength)
+        public static void ShowTop(this string statusMessage, ToastLength toastLength)
         {
             var activity = CrossCurrentActivity.Current.Activity;
             // The toast is posted to the UI thread, so it can be called from background

@@ -11,6 +11,8 @@ using BusesDue.Droid.ViewModel;
 using CalraLor.Library.Common;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using DialogFragment = AndroidX.Fragment.App.DialogFragment;
+using SettingKeys = BusesDue.Common.StorageSettingKeys;
+using AdSettingEnums = BusesDue.Common.AdSettingsSetting;
 
 namespace BusesDue.Droid.Dialogs
 {

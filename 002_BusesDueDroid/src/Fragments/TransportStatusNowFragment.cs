@@ -46,7 +46,7 @@ namespace BusesDue.Droid.Fragments
             _statusesExpandableList = fragment.FindViewById<ExpandableListView>(Resource.Id.TransportStatusLists);
             // Needs Activity in OnCreateView; the other fragments look the bar up in
             // OnActivityCreated.
-            _progressBar = Activity.FindViewById<ProgressBar>(Resource.Id.hintprogressbar);
+            _progressBar = Activity.FindViewById<ProgressBar>(Resource.Id.progress_bar);
             _swipeRefreshLayout = fragment.FindViewById<SwipeRefreshLayout>(Resource.Id.TransportStatusSwipeContainer);
 
             _reloadButton = fragment.FindViewById<Button>(Resource.Id.btn_reload_status);

@@ -1,0 +1,374 @@
+// Stand-in for the Android host: Android.Views of Mono.Android (views as in-memory objects, layout inflation from the app's XML, menus).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Android.Content;
+using Android.StandIn;
+using AndroidX.Fragment.App;
+
+namespace Android.Views
+{
+	public enum ViewStates
+	{
+		Visible = 0, Invisible = 4, Gone = 8
+	}
+
+	[Flags]
+	public enum GravityFlags
+	{
+		Top = 48, Bottom = 80
+	}
+
+	public class View : Java.Lang.Object
+	{
+		public const int NoId = -1;
+		IOnClickListener _clickListener;
+		internal readonly Dictionary<string, string> Attrs = new Dictionary<string, string>();
+
+		public View(Context context)
+		{
+			Context = context;
+		}
+
+		public Context Context { get; }
+		public virtual int Id { get; set; } = NoId;
+		public virtual ViewStates Visibility { get; set; }
+		public virtual bool Enabled { get; set; } = true;
+		public float Alpha { get; set; } = 1f;
+		public ViewGroup Parent { get; internal set; }
+		public Android.Content.Res.Resources Resources => Context.Resources;
+		public Android.Graphics.Drawables.Drawable Background { get; set; }
+
+		// Visible, and so are all its parents, up to an activity's window.
+		public bool IsShown => Visibility == ViewStates.Visible && (Parent == null ? Host.IsWindowRoot(this) : Parent.IsShown && Host.ShownChildren(Parent).Contains(this));
+
+		public event EventHandler Click;
+		public event EventHandler<LongClickEventArgs> LongClick;
+
+		public void SetOnClickListener(IOnClickListener l) => _clickListener = l;
+
+		public virtual bool PerformClick()
+		{
+			if (Click == null && _clickListener == null)
+				return false;
+			Click?.Invoke(this, EventArgs.Empty);
+			_clickListener?.OnClick(this);
+			return true;
+		}
+
+		public bool PerformLongClick()
+		{
+			var e = new LongClickEventArgs(true);
+			LongClick?.Invoke(this, e);
+			return LongClick != null && e.Handled;
+		}
+
+		public virtual View FindViewById(int id) => Id == id ? this : null;
+
+		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+
+		public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
+
+		public void SetBackgroundColor(Android.Graphics.Color color) => Background = new Android.Graphics.Drawables.ColorDrawable(color);
+
+		public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : new Android.Graphics.Drawables.Drawable(AppRes.Drawable(resid));
+
+		public bool Post(Action action)
+		{
+			MainThread.Post(action);
+			return true;
+		}
+
+		// Called by the inflater once the view and its children are built from XML (Attrs holds the XML attributes).
+		protected internal virtual void OnFinishInflate() { }
+
+		// What the host shows of this view on the screen; null to show nothing of it.
+		internal virtual string Describe() => null;
+
+		public interface IOnClickListener : Java.Lang.IJavaObject
+		{
+			void OnClick(View v);
+		}
+
+		public class LongClickEventArgs : EventArgs
+		{
+			public LongClickEventArgs(bool handled)
+			{
+				Handled = handled;
+			}
+
+			public bool Handled { get; set; }
+		}
+	}
+
+	public class ViewGroup : View
+	{
+		internal readonly List<View> Children = new List<View>();
+
+		public ViewGroup(Context context) : base(context) { }
+
+		public int ChildCount => Children.Count;
+		public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
+
+		public virtual void AddView(View child) => AddView(child, -1);
+
+		public virtual void AddView(View child, int index)
+		{
+			if (child.Parent != null)
+				throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+			child.Parent = this;
+			Children.Insert(index < 0 ? Children.Count : index, child);
+		}
+
+		public virtual void RemoveView(View view)
+		{
+			if (Children.Remove(view))
+				view.Parent = null;
+		}
+
+		public virtual void RemoveAllViews()
+		{
+			foreach (var c in Children)
+				c.Parent = null;
+			Children.Clear();
+		}
+
+		public override View FindViewById(int id)
+		{
+			if (Id == id)
+				return this;
+			foreach (var c in Children)
+				if (c.FindViewById(id) is View v)
+					return v;
+			return null;
+		}
+	}
+
+	public class ViewPropertyAnimator : Java.Lang.Object
+	{
+		readonly View _view;
+		float? _alpha;
+
+		internal ViewPropertyAnimator(View view)
+		{
+			_view = view;
+		}
+
+		public ViewPropertyAnimator Alpha(float value) { _alpha = value; return this; }
+		public ViewPropertyAnimator SetDuration(long duration) => this;
+
+		// The animation ends at once: the view takes its end values.
+		public void Start()
+		{
+			if (_alpha.HasValue)
+				_view.Alpha = _alpha.Value;
+		}
+	}
+
+	// Builds views from the app's layout XML. Fragments in a layout go to the fragment manager that owns the inflater.
+	public class LayoutInflater : Java.Lang.Object
+	{
+		static Dictionary<string, Type> _viewTypes;
+		readonly FragmentManager _fragments;
+
+		internal LayoutInflater(Context context, FragmentManager fragments)
+		{
+			Context = context;
+			_fragments = fragments;
+		}
+
+		public Context Context { get; }
+
+		public static LayoutInflater From(Context context) => new LayoutInflater(context, (context as FragmentActivity)?.SupportFragmentManager);
+
+		public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
+
+		public View Inflate(int resource, ViewGroup root, bool attachToRoot)
+		{
+			if (AppRes.Kind(resource) != "layout")
+				throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + resource.ToString("x") + " is not a layout");
+			var xml = AppRes.Xml(resource);
+			if (xml.Name.LocalName == "merge")
+			{
+				if (root == null || !attachToRoot)
+					throw new InflateException("<merge /> can be used only with a valid ViewGroup root and attachToRoot=true");
+				AddChildren(xml, root);
+				return root;
+			}
+			var view = Create(xml, root);
+			if (root != null && attachToRoot)
+			{
+				root.AddView(view);
+				return root;
+			}
+			return view;
+		}
+
+		static string Attr(XElement e, string name)
+		{
+			var a = e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && (x.Name.Namespace == AppRes.AndroidNs || name == "layout" || name == "class"));
+			return a?.Value;
+		}
+
+		void AddChildren(XElement xml, ViewGroup parent)
+		{
+			foreach (var c in xml.Elements())
+			{
+				if (c.Name.LocalName == "include" && AppRes.Xml(RefId(Attr(c, "layout"), "layout")) is XElement inc && inc.Name.LocalName == "merge")
+				{
+					AddChildren(inc, parent);
+					continue;
+				}
+				if (c.Name.LocalName == "requestFocus")
+					continue;
+				parent.AddView(Create(c, parent));
+			}
+		}
+
+		static int RefId(string value, string kind)
+		{
+			var r = AppRes.Ref(value) ?? throw new InflateException("not a resource reference: " + value);
+			return AppRes.Id(kind, r.Name, kind == "id");
+		}
+
+		View Create(XElement e, ViewGroup parent)
+		{
+			var name = e.Name.LocalName;
+			var line = ((System.Xml.IXmlLineInfo)e).LineNumber;
+			View view;
+			if (name == "include")
+			{
+				view = Create(AppRes.Xml(RefId(Attr(e, "layout"), "layout")), parent);
+				if (Attr(e, "id") is string incId)
+					view.Id = RefId(incId, "id");
+				if (Attr(e, "visibility") is string vis)
+					view.Visibility = Visibility(vis);
+				return view;
+			}
+			if (name == "fragment" || name.EndsWith("FragmentContainerView"))
+			{
+				var fragmentClass = Attr(e, "name") ?? Attr(e, "class");
+				var id = Attr(e, "id") is string fid ? RefId(fid, "id") : 0;
+				if (_fragments == null)
+					throw new InflateException("line " + line + ": <" + name + "> needs a FragmentActivity or Fragment to host " + fragmentClass);
+				return _fragments.Inflated(ViewType(fragmentClass, line, typeof(Fragment)), id, Attr(e, "tag"), parent, name == "fragment");
+			}
+			var type = ViewType(name == "view" ? Attr(e, "class") : name, line, typeof(View));
+			view = (View)Activator.CreateInstance(type, Context);
+			foreach (var a in e.Attributes())
+				view.Attrs[(a.Name.Namespace == AppRes.AndroidNs ? "android:" : a.Name.Namespace == XNamespace.None ? "" : a.Name.Namespace.NamespaceName.EndsWith("/tools") ? "tools:" : "app:") + a.Name.LocalName] = a.Value;
+			if (Attr(e, "id") is string idRef)
+				view.Id = RefId(idRef, "id");
+			if (Attr(e, "visibility") is string visibility)
+				view.Visibility = Visibility(visibility);
+			if (Attr(e, "enabled") == "false")
+				view.Enabled = false;
+			if (view is ViewGroup group)
+				AddChildren(e, group);
+			view.OnFinishInflate();
+			return view;
+		}
+
+		static ViewStates Visibility(string value) => value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+
+		// Short names are android.widget/android.view classes; full Java names map onto the bindings' namespaces.
+		static Type ViewType(string javaName, int line, Type baseType)
+		{
+			if (_viewTypes == null)
+			{
+				var types = new Dictionary<string, Type>();
+				foreach (var asm in new[] { typeof(View).Assembly, AppRes.App })
+					foreach (var t in asm.GetTypes().Where(t => !t.IsAbstract && (typeof(View).IsAssignableFrom(t) || typeof(Fragment).IsAssignableFrom(t))))
+						types[t.FullName.Replace('+', '.').ToLowerInvariant()] = t;
+				_viewTypes = types;
+			}
+			var n = (javaName ?? "").ToLowerInvariant();
+			if (n.StartsWith("com.google.android.gms."))
+				n = "android.gms." + n.Substring(23);
+			else if (n.StartsWith("com.google.android.material."))
+				n = "google.android.material." + n.Substring(28);
+			var candidates = n.Contains('.') ? new[] { n } : new[] { "android.widget." + n, "android.views." + n, "android.webkit." + n };
+			foreach (var c in candidates)
+				if (_viewTypes.TryGetValue(c, out var t) && baseType.IsAssignableFrom(t))
+					return t;
+			throw new InflateException("Binary XML file line #" + line + ": Error inflating class " + javaName);
+		}
+	}
+
+	public class InflateException : Java.Lang.RuntimeException
+	{
+		public InflateException(string message) : base(message) { }
+	}
+
+	public interface IMenuItem : Java.Lang.IJavaObject
+	{
+		int ItemId { get; }
+		bool IsChecked { get; }
+		bool IsVisible { get; }
+		bool IsEnabled { get; }
+	}
+
+	public interface IMenu : Java.Lang.IJavaObject
+	{
+		IMenuItem FindItem(int id);
+		IMenuItem Add(int groupId, int itemId, int order, string title);
+	}
+
+	// Inflates Resources/menu/&lt;name&gt;.xml into a menu (items of groups and sub-menus are listed in order).
+	public class MenuInflater : Java.Lang.Object
+	{
+		public MenuInflater(Context context) { }
+
+		public void Inflate(int menuRes, IMenu menu) => Add(AppRes.Xml(menuRes), (Menu)menu, 0, null);
+
+		static void Add(XElement xml, Menu menu, int groupId, string checkable)
+		{
+			foreach (var e in xml.Elements())
+			{
+				string A(string n) => (string)e.Attribute(AppRes.AndroidNs + n);
+				var id = A("id") is string r ? AppRes.Id("id", AppRes.Ref(r).Value.Name, true) : 0;
+				if (e.Name.LocalName == "group")
+				{
+					Add(e, menu, id, A("checkableBehavior"));
+					continue;
+				}
+				if (e.Name.LocalName != "item")
+					continue;
+				var item = (MenuItem)menu.Add(groupId, id, 0, AppRes.Text(A("title")));
+				item.Checkable = (A("checkable") ?? (checkable == null || checkable == "none" ? "false" : "true")) == "true";
+				item.SetChecked(A("checked") == "true").SetVisible(A("visible") != "false").SetEnabled(A("enabled") != "false");
+				if (e.Element("menu") is XElement sub)
+					Add(sub, menu, groupId, null);
+			}
+		}
+	}
+
+	internal class Menu : Java.Lang.Object, IMenu
+	{
+		internal readonly List<MenuItem> Items = new List<MenuItem>();
+		public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
+
+		public IMenuItem Add(int groupId, int itemId, int order, string title)
+		{
+			var item = new MenuItem { ItemId = itemId, GroupId = groupId, Title = title };
+			Items.Add(item);
+			return item;
+		}
+	}
+
+	internal class MenuItem : Java.Lang.Object, IMenuItem
+	{
+		public int ItemId { get; set; }
+		public int GroupId { get; set; }
+		public string Title { get; set; }
+		public bool Checkable { get; set; }
+		public bool IsChecked { get; private set; }
+		public bool IsVisible { get; private set; } = true;
+		public bool IsEnabled { get; private set; } = true;
+		public MenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }
+		public MenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
+		public MenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
+		public override string ToString() => Title;
+	}
+}

@@ -1,0 +1,93 @@
+// Stand-in for the Android host: AndroidX.AppCompat (AppCompatActivity, action bar, Toolbar, AlertDialog) and AndroidX.Core helpers.
+using System;
+using Android.Content;
+using Android.StandIn;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidX.AppCompat.App
+{
+	public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+	{
+		public ActionBar SupportActionBar { get; private set; }
+
+		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
+		{
+			SupportActionBar = toolbar == null ? null : new ActionBar();
+			if (toolbar != null)
+				toolbar.Title ??= Title;
+		}
+	}
+
+	// The action bar over a Toolbar; its Up button is the options item android.R.id.home.
+	public class ActionBar : Java.Lang.Object
+	{
+		internal bool HomeAsUp { get; private set; }
+
+		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
+	}
+
+	public class AppCompatDialog : Android.App.Dialog
+	{
+		public AppCompatDialog(Context context) : base(context) { }
+	}
+
+	public class AlertDialog : AppCompatDialog
+	{
+		public AlertDialog(Context context) : base(context) { }
+
+		public class Builder : AlertBuilder<Builder, AlertDialog>
+		{
+			public Builder(Context context) : base(context, c => new AlertDialog(c)) { }
+		}
+	}
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+	public class Toolbar : ViewGroup
+	{
+		public Toolbar(Context context) : base(context) { }
+
+		public string Title { get; set; }
+
+		protected internal override void OnFinishInflate()
+		{
+			if (Attrs.TryGetValue("app:title", out var t) || Attrs.TryGetValue("android:title", out t))
+				Title = AppRes.Text(t);
+		}
+
+		internal override string Describe() => Title == null ? null : "\"" + Title + "\"";
+	}
+
+	public class AppCompatImageView : ImageView
+	{
+		public AppCompatImageView(Context context) : base(context) { }
+	}
+}
+
+namespace AndroidX.Core.Content
+{
+	public static class ContextCompat
+	{
+		// Granted when the manifest asks for it and the device's user allows it (location: DeviceState).
+		public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission)
+		{
+			var asked = System.Linq.Enumerable.Any(AppRes.Manifest.Elements("uses-permission"), e => (string)e.Attribute(AppRes.AndroidNs + "name") == permission);
+			var allowed = !permission.Contains("LOCATION") || DeviceState.LocationPermissionGranted;
+			return asked && allowed ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
+		}
+
+		public static int GetColor(Context context, int id) => AppRes.Color(id);
+		public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => new Android.Content.Res.ColorStateList(AppRes.Color(id));
+		public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
+	}
+}
+
+namespace AndroidX.Core.Widget
+{
+	public static class TextViewCompat
+	{
+		public static void SetTextAppearance(TextView textView, int resId) => textView.TextAppearance = AppRes.Name(resId);
+	}
+}

@@ -1,0 +1,284 @@
+// Stand-in for the Android host: AndroidX ViewPager (+ FragmentStatePagerAdapter), RecyclerView, SwipeRefreshLayout, DrawerLayout, Core.View.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.StandIn;
+using Android.Views;
+using AndroidX.Fragment.App;
+
+namespace AndroidX.ViewPager.Widget
+{
+	public abstract class PagerAdapter : Java.Lang.Object
+	{
+		public const int PositionUnchanged = -1;
+		public const int PositionNone = -2;
+
+		public abstract int Count { get; }
+		public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);
+		public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) => throw new NotSupportedException();
+		public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) => throw new NotSupportedException();
+
+		public virtual void StartUpdate(ViewGroup container) { }
+
+		public virtual void FinishUpdate(ViewGroup container) { }
+
+		public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
+		public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
+	}
+
+	// Pages that are fragments, added to the given fragment manager into the pager (and removed when out of reach).
+	public abstract class FragmentStatePagerAdapter : PagerAdapter
+	{
+		readonly FragmentManager _manager;
+		readonly Dictionary<int, AndroidX.Fragment.App.Fragment> _fragments = new Dictionary<int, AndroidX.Fragment.App.Fragment>();
+		FragmentTransaction _transaction;
+
+		protected FragmentStatePagerAdapter(FragmentManager fm)
+		{
+			_manager = fm;
+		}
+
+		public abstract AndroidX.Fragment.App.Fragment GetItem(int position);
+
+		public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+		{
+			if (_fragments.TryGetValue(position, out var f))
+				return f;
+			f = GetItem(position) ?? throw new NullReferenceException("GetItem(" + position + ") returned null");
+			_fragments[position] = f;
+			(_transaction ??= _manager.BeginTransaction()).Add(container.Id, f);
+			return f;
+		}
+
+		public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+		{
+			_fragments.Remove(position);
+			(_transaction ??= _manager.BeginTransaction()).Remove((AndroidX.Fragment.App.Fragment)@object);
+		}
+
+		public override void FinishUpdate(ViewGroup container)
+		{
+			_transaction?.CommitNow();
+			_transaction = null;
+		}
+
+		public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ((AndroidX.Fragment.App.Fragment)@object).View == view;
+	}
+
+	// Shows its current page; keeps the pages within OffscreenPageLimit of it made (once on a window).
+	public class ViewPager : ViewGroup, IPagedChildren
+	{
+		PagerAdapter _adapter;
+		int _current, _limit = 1;
+		readonly Dictionary<int, Java.Lang.Object> _items = new Dictionary<int, Java.Lang.Object>();
+
+		public ViewPager(Context context) : base(context) { }
+
+		internal event Action PagesChanged;
+
+		public PagerAdapter Adapter
+		{
+			get => _adapter;
+			set
+			{
+				_adapter = value;
+				_items.Clear();
+				_current = 0;
+				Post(Populate);
+			}
+		}
+
+		public int OffscreenPageLimit
+		{
+			get => _limit;
+			set { _limit = Math.Max(1, value); Post(Populate); }
+		}
+
+		public int CurrentItem
+		{
+			get => _current;
+			set => SetCurrentItem(value, true);
+		}
+
+		public void SetCurrentItem(int item, bool smoothScroll)
+		{
+			if (_adapter == null)
+				return;
+			item = Math.Max(0, Math.Min(item, _adapter.Count - 1));
+			if (item == _current)
+				return;
+			_current = item;
+			Populate();
+			PagesChanged?.Invoke();
+		}
+
+		void Populate()
+		{
+			if (_adapter == null || !IsOnWindow())
+				return;
+			_adapter.StartUpdate(this);
+			for (var p = Math.Max(0, _current - _limit); p <= Math.Min(_adapter.Count - 1, _current + _limit); p++)
+				if (!_items.ContainsKey(p))
+					_items[p] = _adapter.InstantiateItem(this, p);
+			foreach (var p in _items.Keys.Where(p => Math.Abs(p - _current) > _limit).ToList())
+			{
+				_adapter.DestroyItem(this, p, _items[p]);
+				_items.Remove(p);
+			}
+			_adapter.FinishUpdate(this);
+		}
+
+		bool IsOnWindow()
+		{
+			View v = this;
+			while (v.Parent != null)
+				v = v.Parent;
+			return Host.IsWindowRoot(v);
+		}
+
+		IEnumerable<View> IPagedChildren.ShownChildren => _items.TryGetValue(_current, out var page) ? Children.Where(c => _adapter.IsViewFromObject(c, page)).ToList() : Enumerable.Empty<View>();
+
+		internal override string Describe() => _adapter == null ? null : "page " + (_current + 1) + " of " + _adapter.Count;
+	}
+}
+
+namespace AndroidX.RecyclerView.Widget
+{
+	// Creates and binds a holder per row (the rows are its children), again on NotifyDataSetChanged.
+	public class RecyclerView : ViewGroup, IRowList
+	{
+		Adapter _adapter;
+		readonly List<ViewHolder> _holders = new List<ViewHolder>();
+
+		public RecyclerView(Context context) : base(context) { }
+
+		public Adapter GetAdapter() => _adapter;
+
+		public void SetAdapter(Adapter adapter)
+		{
+			if (_adapter != null)
+				_adapter.Changed -= Render;
+			_adapter = adapter;
+			if (_adapter != null)
+				_adapter.Changed += Render;
+			_holders.Clear();
+			Render();
+		}
+
+		void Render()
+		{
+			RemoveAllViews();
+			var old = _holders.ToList();
+			_holders.Clear();
+			for (var i = 0; i < (_adapter?.ItemCount ?? 0); i++)
+			{
+				var type = _adapter.GetItemViewType(i);
+				// A holder of the same view type is reused for the same row (as recycling would).
+				var h = i < old.Count && old[i].ItemViewType == type ? old[i] : _adapter.OnCreateViewHolder(this, type);
+				h.ItemViewType = type;
+				h.AdapterPosition = i;
+				_holders.Add(h);
+				_adapter.OnBindViewHolder(h, i);
+				h.ItemView.Parent?.RemoveView(h.ItemView);
+				AddView(h.ItemView);
+			}
+		}
+
+		public void TapRow(int position, bool longTap)
+		{
+			var row = GetChildAt(position) ?? throw new ArgumentOutOfRangeException(nameof(position), "the list shows " + ChildCount + " rows");
+			if (longTap)
+				row.PerformLongClick();
+			else
+				row.PerformClick();
+		}
+
+		internal override string Describe() => ChildCount + " rows";
+
+		public abstract class Adapter : Java.Lang.Object
+		{
+			internal event Action Changed;
+
+			public abstract int ItemCount { get; }
+			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
+			public abstract void OnBindViewHolder(ViewHolder holder, int position);
+			public virtual int GetItemViewType(int position) => 0;
+			public void NotifyDataSetChanged() => Changed?.Invoke();
+		}
+
+		public abstract class ViewHolder : Java.Lang.Object
+		{
+			protected ViewHolder(View itemView)
+			{
+				ItemView = itemView ?? throw new ArgumentException("itemView may not be null");
+			}
+
+			public View ItemView { get; }
+			public int AdapterPosition { get; internal set; } = -1;
+			public int ItemViewType { get; internal set; }
+		}
+	}
+}
+
+namespace AndroidX.SwipeRefreshLayout.Widget
+{
+	public class SwipeRefreshLayout : ViewGroup
+	{
+		public SwipeRefreshLayout(Context context) : base(context) { }
+
+		public bool Refreshing { get; set; }
+
+		public event EventHandler Refresh;
+
+		// The user pulled to refresh.
+		internal void Pull()
+		{
+			Refreshing = true;
+			Refresh?.Invoke(this, EventArgs.Empty);
+		}
+
+		internal override string Describe() => Refreshing ? "(refreshing)" : null;
+	}
+}
+
+namespace AndroidX.Core.View
+{
+	public static class GravityCompat
+	{
+		public const int Start = 8388611;
+		public const int End = 8388613;
+	}
+}
+
+namespace AndroidX.DrawerLayout.Widget
+{
+	// Its content, and drawers (children with layout_gravity start or end) shown while open.
+	public class DrawerLayout : ViewGroup, IPagedChildren
+	{
+		readonly HashSet<View> _open = new HashSet<View>();
+
+		public DrawerLayout(Context context) : base(context) { }
+
+		static int Gravity(View child)
+		{
+			child.Attrs.TryGetValue("android:layout_gravity", out var g);
+			var parts = (g ?? "").Split('|');
+			return parts.Contains("start") || parts.Contains("left") ? AndroidX.Core.View.GravityCompat.Start
+				: parts.Contains("end") || parts.Contains("right") ? AndroidX.Core.View.GravityCompat.End : 0;
+		}
+
+		View Drawer(int gravity) => Children.FirstOrDefault(c => Gravity(c) == gravity)
+			?? throw new ArgumentException("No drawer view found with gravity " + (gravity == AndroidX.Core.View.GravityCompat.Start ? "LEFT" : "RIGHT"));
+
+		public void OpenDrawer(int gravity) => _open.Add(Drawer(gravity));
+		public void CloseDrawer(int gravity) => _open.Remove(Drawer(gravity));
+		public void CloseDrawers() => _open.Clear();
+		internal bool AnyOpen => _open.Count > 0;
+		public bool IsDrawerOpen(int gravity) => _open.Contains(Drawer(gravity));
+
+		IEnumerable<View> IPagedChildren.ShownChildren => Children.Where(c => Gravity(c) == 0 || _open.Contains(c)).ToList();
+
+		internal override string Describe() => _open.Count > 0 ? "(drawer open)" : null;
+	}
+}

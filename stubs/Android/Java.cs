@@ -1,0 +1,143 @@
+// Stand-in for the Android host: Java.Lang / Java.Util bindings of Mono.Android (peer objects, strings, throwables, calendar).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+	public interface IJavaObject : IDisposable
+	{
+		IntPtr Handle { get; }
+	}
+
+	// A Java peer. Its handle is a number the host hands out; GetObject finds the peer again by it.
+	public class Object : IJavaObject
+	{
+		static readonly Dictionary<IntPtr, WeakReference<Object>> _peers = new Dictionary<IntPtr, WeakReference<Object>>();
+		static long _nextHandle;
+		IntPtr _handle;
+
+		public Object() { }
+
+		public Object(IntPtr handle, JniHandleOwnership transfer)
+		{
+			if (handle != IntPtr.Zero)
+				Register(handle);
+		}
+
+		public IntPtr Handle
+		{
+			get
+			{
+				if (_handle == IntPtr.Zero)
+					Register(NewHandle());
+				return _handle;
+			}
+		}
+
+		internal static IntPtr NewHandle() => new IntPtr(Interlocked.Increment(ref _nextHandle));
+
+		void Register(IntPtr handle)
+		{
+			_handle = handle;
+			lock (_peers)
+				_peers[handle] = new WeakReference<Object>(this);
+		}
+
+		public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
+		{
+			lock (_peers)
+				return handle != IntPtr.Zero && _peers.TryGetValue(handle, out var w) && w.TryGetTarget(out var o) ? o as T : null;
+		}
+
+		public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
+			=> GetObject<T>(handle, transfer);
+
+		public void Dispose()
+		{
+			Dispose(true);
+		}
+
+		protected virtual void Dispose(bool disposing) { }
+	}
+
+	public interface ICharSequence : IJavaObject, IEnumerable<char>
+	{
+	}
+
+	public sealed class String : Object, ICharSequence
+	{
+		readonly string _value;
+
+		public String(string value)
+		{
+			_value = value ?? "";
+		}
+
+		public IEnumerator<char> GetEnumerator() => _value.GetEnumerator();
+		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+		public override string ToString() => _value;
+	}
+
+	public class Throwable : System.Exception, IJavaObject
+	{
+		public Throwable() { }
+
+		public Throwable(string message) : base(message) { }
+
+		public Throwable(string message, System.Exception cause) : base(message, cause) { }
+
+		public IntPtr Handle => IntPtr.Zero;
+
+		public void Dispose() { }
+	}
+
+	public class Exception : Throwable
+	{
+		public Exception() { }
+
+		public Exception(string message) : base(message) { }
+	}
+
+	public class RuntimeException : Exception
+	{
+		public RuntimeException(string message) : base(message) { }
+	}
+
+	public class IllegalStateException : RuntimeException
+	{
+		public IllegalStateException(string message) : base(message) { }
+	}
+}
+
+namespace Java.Util
+{
+	public enum CalendarField
+	{
+		Year = 1, Month = 2, DayOfMonth = 5, Hour = 10, HourOfDay = 11, Minute = 12, Second = 13
+	}
+
+	// The device clock (local time).
+	public class Calendar : Java.Lang.Object
+	{
+		readonly DateTime _time = DateTime.Now;
+
+		public static Calendar Instance => new Calendar();
+
+		public int Get(CalendarField field)
+		{
+			switch (field)
+			{
+				case CalendarField.Year: return _time.Year;
+				case CalendarField.Month: return _time.Month - 1;
+				case CalendarField.DayOfMonth: return _time.Day;
+				case CalendarField.Hour: return _time.Hour % 12;
+				case CalendarField.HourOfDay: return _time.Hour;
+				case CalendarField.Minute: return _time.Minute;
+				default: return _time.Second;
+			}
+		}
+	}
+}
