@@ -35,7 +35,7 @@ namespace BusesDue.Droid
             if (savedInstanceState == null)
             {
                 SupportFragmentManager.BeginTransaction()
-                    .Replace(Resource.Id.content_frame, JourneyPlannerPageFragment.NewInstance())
+                    .Replace(Resource.Id.content_frame, BusStopsPageFragment.NewInstance())
                     .Commit();
             }
         }
@@ -45,6 +45,12 @@ namespace BusesDue.Droid
             Fragment fragment = null;
             switch (e.MenuItem.ItemId)
             {
+                case Resource.Id.nav_busstops:
+                    fragment = BusStopsPageFragment.NewInstance();
+                    break;
+                case Resource.Id.nav_favourites:
+                    fragment = new FavouritesPageFragment();
+                    break;
                 case Resource.Id.nav_planjourney:
                     fragment = JourneyPlannerPageFragment.NewInstance();
                     break;
@@ -66,6 +72,15 @@ namespace BusesDue.Droid
                 .Commit();
 
             _drawerLayout.CloseDrawers();
+        }
+
+        public override void OnBackPressed()
+        {
+            // The nearby stops page uses the back key first while its search panel is open.
+            if (SupportFragmentManager.FindFragmentById(Resource.Id.content_frame) is BusStopsPageFragment page && !page.GoBack())
+                return;
+
+            base.OnBackPressed();
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)

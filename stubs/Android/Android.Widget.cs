@@ -248,6 +248,30 @@ namespace Android.Widget
 		public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object;
 	}
 
+	// A row per item: the layout (a TextView) inflated and given the item's text.
+	public class ArrayAdapter<T> : BaseAdapter<T>
+	{
+		readonly Context _context;
+		readonly int _resource;
+		readonly IList<T> _items;
+
+		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects)
+		{
+			_context = context; _resource = textViewResourceId; _items = objects;
+		}
+
+		public override T this[int position] => _items[position];
+		public override int Count => _items.Count;
+		public override long GetItemId(int position) => position;
+
+		public override View GetView(int position, View convertView, ViewGroup parent)
+		{
+			var view = (TextView)(convertView ?? LayoutInflater.From(_context).Inflate(_resource, parent, false));
+			view.Text = _items[position]?.ToString();
+			return view;
+		}
+	}
+
 	public abstract class AdapterView : ViewGroup
 	{
 		protected AdapterView(Context context) : base(context) { }

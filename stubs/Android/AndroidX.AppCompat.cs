@@ -13,7 +13,7 @@ namespace AndroidX.AppCompat.App
 
 		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
 		{
-			SupportActionBar = toolbar == null ? null : new ActionBar();
+			SupportActionBar = toolbar == null ? null : new ActionBar { Toolbar = toolbar };
 			if (toolbar != null)
 				toolbar.Title ??= Title;
 		}
@@ -23,6 +23,9 @@ namespace AndroidX.AppCompat.App
 	public class ActionBar : Java.Lang.Object
 	{
 		internal bool HomeAsUp { get; private set; }
+		internal AndroidX.AppCompat.Widget.Toolbar Toolbar;
+
+		public string Title { get => Toolbar.Title; set => Toolbar.Title = value; }
 
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
 	}

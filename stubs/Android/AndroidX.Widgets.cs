@@ -155,6 +155,12 @@ namespace AndroidX.RecyclerView.Widget
 
 		public Adapter GetAdapter() => _adapter;
 
+		public event EventHandler<ChildViewAttachedToWindowEventArgs> ChildViewAttachedToWindow;
+
+		public int GetChildAdapterPosition(View child) => _holders.FirstOrDefault(h => h.ItemView == child)?.AdapterPosition ?? -1;
+
+		public void SetLayoutManager(LayoutManager layout) { }
+
 		public void SetAdapter(Adapter adapter)
 		{
 			if (_adapter != null)
@@ -182,8 +188,19 @@ namespace AndroidX.RecyclerView.Widget
 				_adapter.OnBindViewHolder(h, i);
 				h.ItemView.Parent?.RemoveView(h.ItemView);
 				AddView(h.ItemView);
+				// Only a view that was not on the list before is newly attached.
+				if (!old.Contains(h))
+					ChildViewAttachedToWindow?.Invoke(this, new ChildViewAttachedToWindowEventArgs(h.ItemView));
 			}
 		}
+
+		public class ChildViewAttachedToWindowEventArgs : EventArgs
+		{
+			public ChildViewAttachedToWindowEventArgs(View view) { View = view; }
+			public View View { get; }
+		}
+
+		public abstract class LayoutManager : Java.Lang.Object { }
 
 		public void TapRow(int position, bool longTap)
 		{
@@ -218,6 +235,14 @@ namespace AndroidX.RecyclerView.Widget
 			public int AdapterPosition { get; internal set; } = -1;
 			public int ItemViewType { get; internal set; }
 		}
+	}
+}
+
+namespace AndroidX.RecyclerView.Widget
+{
+	public class LinearLayoutManager : RecyclerView.LayoutManager
+	{
+		public LinearLayoutManager(Context context) { }
 	}
 }
 

@@ -412,7 +412,8 @@ namespace Android.StandIn
 
 		// A list row in one line: the texts of its shown views.
 		internal static string RowText(View row) => string.Join(" | ", Shown(row).Where(v => !(v is ViewGroup) || v is IRowList)
-			.Select(v => v is TextView t && !(v is CompoundButton) ? t.Text : v.Describe()).Where(t => !string.IsNullOrEmpty(t))) + (row.Alpha < 1 ? " (dimmed)" : "");
+			.Select(v => v is TextView t && !(v is CompoundButton) ? t.Text : v.Describe()).Where(t => !string.IsNullOrEmpty(t))) + (row.Alpha < 1 ? " (dimmed)" : "")
+			+ (row.Background is Android.Graphics.Drawables.ColorDrawable c ? " (background " + c.Color + ")" : "");
 	}
 
 	// A view group that shows only some of its children (a pager's current page, a closed drawer's content).

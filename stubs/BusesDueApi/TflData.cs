@@ -125,7 +125,9 @@ namespace BusesDueApi
                     To = Point(stops[b], arrive),
                     Duration = $"{(arrive - depart).TotalMinutes} mins",
                     Description = $"Bus {route.Name} towards {towards}",
-                    MOTType = 5,
+                    // MOTType is the leg's kind as the app's MotIdToImagePathConverter reads it (7: bus);
+                    // MOT_Type is the mode id of the request (5: bus).
+                    MOTType = 7,
                     MOT_Type = 5,
                     MOTName = route.Name,
                     MOTDestination = towards

@@ -72,11 +72,14 @@ namespace HostRunner
                     break;
                 case "location":
                     var ll = Arg(1).Split(',');
+                    DeviceState.GpsOn = Arg(1) != "off";
                     GeolocatorImplementation.DevicePosition = Arg(1) == "off" ? null
                         : new Position(double.Parse(ll[0], CultureInfo.InvariantCulture), double.Parse(ll[1], CultureInfo.InvariantCulture));
                     break;
                 case "network": DeviceState.NetworkOn = Arg(1) == "on"; break;
-                case "permission": DeviceState.LocationPermissionGranted = Arg(1) == "on"; break;
+                case "permission":
+                    DeviceState.LocationPermissionGranted = GeolocatorImplementation.PermissionGranted = Arg(1) == "on";
+                    break;
                 case "marker": MapHost.TapMarker(int.Parse(Arg(1))); Host.Idle(); break;
                 case "wait":
                     System.Threading.Thread.Sleep(int.Parse(Arg(1)));

@@ -1,5 +1,5 @@
 // Stand-in for Plugin.Geolocator's device locator: the position is the one the host runner or a test
-// sets in DevicePosition; while it is null the device's location is off and there is no fix.
+// sets in DevicePosition; while it is null, or the app may not use the location, there is no fix.
 using System;
 using System.Threading.Tasks;
 using Plugin.Geolocator.Abstractions;
@@ -10,11 +10,14 @@ namespace Plugin.Geolocator
     {
         public static Position DevicePosition { get; set; }
 
+        // The user's location permission for the app (the runner's "permission on|off").
+        public static bool PermissionGranted { get; set; } = true;
+
         public double DesiredAccuracy { get; set; }
 
         public bool IsGeolocationAvailable => true;
 
-        public bool IsGeolocationEnabled => DevicePosition != null;
+        public bool IsGeolocationEnabled => DevicePosition != null && PermissionGranted;
 
         public Task<Position> GetLastKnownLocationAsync()
         {
@@ -30,7 +33,7 @@ namespace Plugin.Geolocator
         private static Position Fix()
         {
             var p = DevicePosition;
-            return p == null ? null : new Position(p.Latitude, p.Longitude);
+            return p == null || !PermissionGranted ? null : new Position(p.Latitude, p.Longitude);
         }
     }
 }

@@ -37,8 +37,11 @@ namespace BusesDue.Droid.Adapters
 
             View itemView = LayoutInflater.From(parent.Context).Inflate(layoutId, parent, false);
 
-            var holder = new BusStopRecyclerViewAdapterViewHolder(itemView);
+            return AddItemClick(new BusStopRecyclerViewAdapterViewHolder(itemView));
+        }
 
+        protected RecyclerView.ViewHolder AddItemClick(BusStopRecyclerViewAdapterViewHolder holder)
+        {
             // One handler per holder reads the current adapter position at tap time, so recycled
             // holders report the right stop.
             holder.ParentView.Click += delegate

@@ -40,7 +40,7 @@ namespace BusesDue.Droid.Adapters
             var layout = Resource.Layout.FavouritesRecyclerViewRow;
 
             var view = LayoutInflater.From(parent.Context).Inflate(layout, parent, false);
-            return new FavouritesRecyclerViewAdapterViewHolder(view);
+            return AddItemClick(new FavouritesRecyclerViewAdapterViewHolder(view));
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
