@@ -27,45 +27,6 @@ namespace AndroidX.ViewPager.Widget
 		public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
 	}
 
-	// Pages that are fragments, added to the given fragment manager into the pager (and removed when out of reach).
-	public abstract class FragmentStatePagerAdapter : PagerAdapter
-	{
-		readonly FragmentManager _manager;
-		readonly Dictionary<int, AndroidX.Fragment.App.Fragment> _fragments = new Dictionary<int, AndroidX.Fragment.App.Fragment>();
-		FragmentTransaction _transaction;
-
-		protected FragmentStatePagerAdapter(FragmentManager fm)
-		{
-			_manager = fm;
-		}
-
-		public abstract AndroidX.Fragment.App.Fragment GetItem(int position);
-
-		public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
-		{
-			if (_fragments.TryGetValue(position, out var f))
-				return f;
-			f = GetItem(position) ?? throw new NullReferenceException("GetItem(" + position + ") returned null");
-			_fragments[position] = f;
-			(_transaction ??= _manager.BeginTransaction()).Add(container.Id, f);
-			return f;
-		}
-
-		public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
-		{
-			_fragments.Remove(position);
-			(_transaction ??= _manager.BeginTransaction()).Remove((AndroidX.Fragment.App.Fragment)@object);
-		}
-
-		public override void FinishUpdate(ViewGroup container)
-		{
-			_transaction?.CommitNow();
-			_transaction = null;
-		}
-
-		public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ((AndroidX.Fragment.App.Fragment)@object).View == view;
-	}
-
 	// Shows its current page; keeps the pages within OffscreenPageLimit of it made (once on a window).
 	public class ViewPager : ViewGroup, IPagedChildren
 	{
@@ -140,6 +101,50 @@ namespace AndroidX.ViewPager.Widget
 		IEnumerable<View> IPagedChildren.ShownChildren => _items.TryGetValue(_current, out var page) ? Children.Where(c => _adapter.IsViewFromObject(c, page)).ToList() : Enumerable.Empty<View>();
 
 		internal override string Describe() => _adapter == null ? null : "page " + (_current + 1) + " of " + _adapter.Count;
+	}
+}
+
+namespace AndroidX.Fragment.App
+{
+	using AndroidX.ViewPager.Widget;
+
+	// Pages that are fragments, added to the given fragment manager into the pager (and removed when out of reach).
+	public abstract class FragmentStatePagerAdapter : PagerAdapter
+	{
+		readonly FragmentManager _manager;
+		readonly Dictionary<int, AndroidX.Fragment.App.Fragment> _fragments = new Dictionary<int, AndroidX.Fragment.App.Fragment>();
+		FragmentTransaction _transaction;
+
+		protected FragmentStatePagerAdapter(FragmentManager fm)
+		{
+			_manager = fm;
+		}
+
+		public abstract AndroidX.Fragment.App.Fragment GetItem(int position);
+
+		public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+		{
+			if (_fragments.TryGetValue(position, out var f))
+				return f;
+			f = GetItem(position) ?? throw new NullReferenceException("GetItem(" + position + ") returned null");
+			_fragments[position] = f;
+			(_transaction ??= _manager.BeginTransaction()).Add(container.Id, f);
+			return f;
+		}
+
+		public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+		{
+			_fragments.Remove(position);
+			(_transaction ??= _manager.BeginTransaction()).Remove((AndroidX.Fragment.App.Fragment)@object);
+		}
+
+		public override void FinishUpdate(ViewGroup container)
+		{
+			_transaction?.CommitNow();
+			_transaction = null;
+		}
+
+		public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ((AndroidX.Fragment.App.Fragment)@object).View == view;
 	}
 }
 
