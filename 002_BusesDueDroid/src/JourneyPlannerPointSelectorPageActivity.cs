@@ -65,7 +65,8 @@ namespace BusesDue.Droid
             _searchEditText.TextChanged += _searchEditText_TextChanged;
             _searchButton.Click += _searchButton_Click;
             _searchResultList.ItemClick += _searchResultList_ItemClick;
-            _stopAdapter.OnSearchComplete = _addressAdapter.OnSearchComplete = ShowSearchResults;
+            // Each adapter relays every search of the page view model, so one of them is enough.
+            _stopAdapter.OnSearchComplete = ShowSearchResults;
         }
 
         protected override void OnPause()
@@ -78,7 +79,7 @@ namespace BusesDue.Droid
             _searchEditText.TextChanged -= _searchEditText_TextChanged;
             _searchButton.Click -= _searchButton_Click;
             _searchResultList.ItemClick -= _searchResultList_ItemClick;
-            _stopAdapter.OnSearchComplete = _addressAdapter.OnSearchComplete = null;
+            _stopAdapter.OnSearchComplete = null;
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)

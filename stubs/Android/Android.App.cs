@@ -41,8 +41,6 @@ namespace Android.App
 
 		public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Callbacks.Add(callback);
 
-		public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => Callbacks.Remove(callback);
-
 		public interface IActivityLifecycleCallbacks : Java.Lang.IJavaObject
 		{
 			void OnActivityCreated(Activity activity, Bundle savedInstanceState);
@@ -118,13 +116,9 @@ namespace Android.App
 
 		protected virtual void OnDestroy() { }
 
-		protected virtual void OnNewIntent(Intent intent) { }
-
 		public virtual void OnBackPressed() => Finish();
 
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
-
-		public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
 
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
@@ -144,8 +138,6 @@ namespace Android.App
 			OnCreate(null);
 			Notify(c => c.OnActivityCreated(this, null));
 		}
-
-		internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
 
 		internal void PerformStart()
 		{
@@ -198,7 +190,7 @@ namespace Android.App
 	// A dialog window: title, message, content view and up to three buttons; the host shows the open ones.
 	public class Dialog : Java.Lang.Object, IDialogInterface
 	{
-		internal readonly Dictionary<int, (string Text, Action<IDialogInterface, int> OnClick)> Buttons = new Dictionary<int, (string, Action<IDialogInterface, int>)>();
+		internal readonly Dictionary<DialogButtonType, (string Text, Action<IDialogInterface, int> OnClick)> Buttons = new Dictionary<DialogButtonType, (string, Action<IDialogInterface, int>)>();
 		IDialogInterfaceOnCancelListener _cancelListener;
 		IDialogInterfaceOnDismissListener _dismissListener;
 		bool _shown;
@@ -242,8 +234,7 @@ namespace Android.App
 		{
 			if (!IsShowing)
 				return;
-			IsShowing = false;
-			Host.Dialogs.Remove(this);
+			Hide();
 			_dismissListener?.OnDismiss(this);
 		}
 
@@ -253,12 +244,12 @@ namespace Android.App
 			Dismiss();
 		}
 
-		// The user pressed a button (DialogButtonType): its handler runs and the dialog closes.
-		internal virtual void Press(int which)
+		// The user pressed a button: its handler runs and the dialog closes.
+		internal virtual void Press(DialogButtonType which)
 		{
 			if (!Buttons.TryGetValue(which, out var b))
 				throw new InvalidOperationException("the dialog has no such button");
-			b.OnClick?.Invoke(this, which);
+			b.OnClick?.Invoke(this, (int)which);
 			Dismiss();
 		}
 	}
@@ -268,7 +259,7 @@ namespace Android.App
 		public AlertDialog(Context context) : base(context) { }
 	}
 
-	// A time picker; the user's answer comes from the host (Host.AnswerTime), or OK keeps the time it opened with.
+	// A time picker; the user's answer comes from the host (Host.Time), or OK keeps the time it opened with.
 	public class TimePickerDialog : AlertDialog
 	{
 		readonly IOnTimeSetListener _listener;
@@ -295,57 +286,6 @@ namespace Android.App
 		public interface IOnTimeSetListener : Java.Lang.IJavaObject
 		{
 			void OnTimeSet(TimePicker view, int hourOfDay, int minute);
-		}
-	}
-}
-
-namespace Android.StandIn
-{
-	using Android.App;
-
-	// AlertDialog.Builder of both AlertDialogs (framework and AppCompat).
-	public abstract class AlertBuilder<TBuilder, TDialog> : Java.Lang.Object where TBuilder : AlertBuilder<TBuilder, TDialog> where TDialog : Dialog
-	{
-		readonly Func<Context, TDialog> _create;
-		string _title, _message;
-		View _view;
-		readonly Dictionary<int, (string, Action<IDialogInterface, int>)> _buttons = new Dictionary<int, (string, Action<IDialogInterface, int>)>();
-
-		protected AlertBuilder(Context context, Func<Context, TDialog> create)
-		{
-			Context = context;
-			_create = create;
-		}
-
-		public Context Context { get; }
-		TBuilder This => (TBuilder)this;
-
-		public TBuilder SetTitle(string title) { _title = title; return This; }
-		public TBuilder SetMessage(string message) { _message = message; return This; }
-		public TBuilder SetView(View view) { _view = view; return This; }
-
-		TBuilder Button(int which, string text, Action<IDialogInterface, int> onClick)
-		{
-			_buttons[which] = (text, onClick);
-			return This;
-		}
-
-		static Action<IDialogInterface, int> Handler(EventHandler<DialogClickEventArgs> h) => (d, w) => h?.Invoke(d, new DialogClickEventArgs(w));
-		static Action<IDialogInterface, int> Handler(IDialogInterfaceOnClickListener l) => (d, w) => l?.OnClick(d, w);
-
-		public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, Handler(handler));
-		public TBuilder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Positive, text, Handler(listener));
-		public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, Handler(handler));
-
-		public TDialog Create()
-		{
-			var d = _create(Context);
-			d.TitleText = _title;
-			d.MessageText = _message;
-			d.ContentView = _view;
-			foreach (var b in _buttons)
-				d.Buttons[b.Key] = b.Value;
-			return d;
 		}
 	}
 }

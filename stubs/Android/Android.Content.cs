@@ -19,7 +19,6 @@ namespace Android.Content
 
 		public virtual Resources Resources => Resources.Instance;
 		public virtual Resources.Theme Theme => Resources.Instance.AppTheme;
-		public virtual Context ApplicationContext => Android.App.Application.Context;
 		public virtual string PackageName => AppRes.PackageName;
 		public virtual PackageManager PackageManager { get; } = new PackageManager();
 
@@ -44,7 +43,7 @@ namespace Android.Content
 	[Flags]
 	public enum ActivityFlags
 	{
-		NewTask = 0x10000000, SingleTop = 0x20000000
+		NewTask = 0x10000000
 	}
 
 	public class Intent : Java.Lang.Object
@@ -78,7 +77,7 @@ namespace Android.Content
 		}
 
 		// The activity class this intent names (explicit intent), or null.
-		public Type ComponentType { get; set; }
+		internal Type ComponentType { get; set; }
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
 		public string Type { get; set; }
@@ -97,7 +96,6 @@ namespace Android.Content
 		public Intent PutExtra(string name, string value) => Put(name, value);
 		public Intent PutExtra(string name, string[] value) => Put(name, value);
 
-		public bool HasExtra(string name) => Extras?.ContainsKey(name) == true;
 		public string GetStringExtra(string name) => Extras?.Get(name) as string;
 
 		public override string ToString() => "Intent { " + string.Join(" ", new[]
@@ -133,9 +131,9 @@ namespace Android.Content
 		void OnDismiss(IDialogInterface dialog);
 	}
 
-	public static class DialogButtonType
+	public enum DialogButtonType
 	{
-		public const int Positive = -1, Negative = -2, Neutral = -3;
+		Positive = -1, Negative = -2, Neutral = -3
 	}
 
 	public class DialogClickEventArgs : EventArgs
@@ -185,12 +183,6 @@ namespace Android.Content.Res
 
 	public class ColorStateList : Java.Lang.Object
 	{
-		public ColorStateList(int color)
-		{
-			DefaultColor = color;
-		}
-
-		public int DefaultColor { get; }
 	}
 
 	// The app's packaged resources (see Android.StandIn.AppRes).
@@ -225,17 +217,14 @@ namespace Android.Content.Res
 
 			internal int StyleId { get; }
 
+			// An attribute the theme's own style sets (its parents are framework styles the app does not hold).
 			public bool ResolveAttribute(int resid, Android.Util.TypedValue outValue, bool resolveRefs)
 			{
-				var name = AppRes.Name(resid);
-				var value = name == null ? null : AppRes.StyleItem(StyleId, name);
-				if (value == null)
+				var item = AppRes.Value(StyleId)?.Elements("item").FirstOrDefault(i => string.Equals((string)i.Attribute("name"), AppRes.Name(resid), StringComparison.OrdinalIgnoreCase));
+				if (item == null)
 					return false;
-				var r = AppRes.Ref(value);
+				var r = AppRes.Ref(item.Value.Trim());
 				outValue.ResourceId = r == null ? 0 : AppRes.Id(r.Value.Kind, r.Value.Name);
-				outValue.String = value;
-				if (r?.Kind == "color" || (r == null && value.StartsWith("#")))
-					outValue.Data = AppRes.Color(value);
 				return true;
 			}
 		}
@@ -311,15 +300,12 @@ namespace Android.Util
 	public class TypedValue : Java.Lang.Object
 	{
 		public int ResourceId { get; set; }
-		public int Data { get; set; }
-		public string String { get; set; }
 	}
 
 	// The stand-in device's screen (Host.Display; a runner or test may change it).
 	public class DisplayMetrics : Java.Lang.Object
 	{
 		public float Density { get; set; } = 1f;
-		public float ScaledDensity { get; set; } = 1f;
 		public int WidthPixels { get; set; } = 360;
 		public int HeightPixels { get; set; } = 640;
 	}

@@ -188,15 +188,7 @@ namespace Android.Views
 		{
 			if (AppRes.Kind(resource) != "layout")
 				throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + resource.ToString("x") + " is not a layout");
-			var xml = AppRes.Xml(resource);
-			if (xml.Name.LocalName == "merge")
-			{
-				if (root == null || !attachToRoot)
-					throw new InflateException("<merge /> can be used only with a valid ViewGroup root and attachToRoot=true");
-				AddChildren(xml, root);
-				return root;
-			}
-			var view = Create(xml, root);
+			var view = Create(AppRes.Xml(resource), root);
 			if (root != null && attachToRoot)
 			{
 				root.AddView(view);
@@ -207,23 +199,8 @@ namespace Android.Views
 
 		static string Attr(XElement e, string name)
 		{
-			var a = e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && (x.Name.Namespace == AppRes.AndroidNs || name == "layout" || name == "class"));
+			var a = e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && (x.Name.Namespace == AppRes.AndroidNs || name == "layout"));
 			return a?.Value;
-		}
-
-		void AddChildren(XElement xml, ViewGroup parent)
-		{
-			foreach (var c in xml.Elements())
-			{
-				if (c.Name.LocalName == "include" && AppRes.Xml(RefId(Attr(c, "layout"), "layout")) is XElement inc && inc.Name.LocalName == "merge")
-				{
-					AddChildren(inc, parent);
-					continue;
-				}
-				if (c.Name.LocalName == "requestFocus")
-					continue;
-				parent.AddView(Create(c, parent));
-			}
 		}
 
 		static int RefId(string value, string kind)
@@ -246,15 +223,15 @@ namespace Android.Views
 					view.Visibility = Visibility(vis);
 				return view;
 			}
-			if (name == "fragment" || name.EndsWith("FragmentContainerView"))
+			if (name == "fragment")
 			{
-				var fragmentClass = Attr(e, "name") ?? Attr(e, "class");
+				var fragmentClass = Attr(e, "name");
 				var id = Attr(e, "id") is string fid ? RefId(fid, "id") : 0;
 				if (_fragments == null)
 					throw new InflateException("line " + line + ": <" + name + "> needs a FragmentActivity or Fragment to host " + fragmentClass);
-				return _fragments.Inflated(ViewType(fragmentClass, line, typeof(Fragment)), id, Attr(e, "tag"), parent, name == "fragment");
+				return _fragments.Inflated(ViewType(fragmentClass, line, typeof(Fragment)), id, Attr(e, "tag"), parent);
 			}
-			var type = ViewType(name == "view" ? Attr(e, "class") : name, line, typeof(View));
+			var type = ViewType(name, line, typeof(View));
 			view = (View)Activator.CreateInstance(type, Context);
 			foreach (var a in e.Attributes())
 				view.Attrs[(a.Name.Namespace == AppRes.AndroidNs ? "android:" : a.Name.Namespace == XNamespace.None ? "" : a.Name.Namespace.NamespaceName.EndsWith("/tools") ? "tools:" : "app:") + a.Name.LocalName] = a.Value;
@@ -265,14 +242,15 @@ namespace Android.Views
 			if (Attr(e, "enabled") == "false")
 				view.Enabled = false;
 			if (view is ViewGroup group)
-				AddChildren(e, group);
+				foreach (var c in e.Elements())
+					group.AddView(Create(c, group));
 			view.OnFinishInflate();
 			return view;
 		}
 
 		static ViewStates Visibility(string value) => value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
 
-		// Short names are android.widget/android.view classes; full Java names map onto the bindings' namespaces.
+		// Short names are android.widget/android.view classes; others are the bindings' full names.
 		static Type ViewType(string javaName, int line, Type baseType)
 		{
 			if (_viewTypes == null)
@@ -284,11 +262,7 @@ namespace Android.Views
 				_viewTypes = types;
 			}
 			var n = (javaName ?? "").ToLowerInvariant();
-			if (n.StartsWith("com.google.android.gms."))
-				n = "android.gms." + n.Substring(23);
-			else if (n.StartsWith("com.google.android.material."))
-				n = "google.android.material." + n.Substring(28);
-			var candidates = n.Contains('.') ? new[] { n } : new[] { "android.widget." + n, "android.views." + n, "android.webkit." + n };
+			var candidates = n.Contains('.') ? new[] { n } : new[] { "android.widget." + n, "android.views." + n };
 			foreach (var c in candidates)
 				if (_viewTypes.TryGetValue(c, out var t) && baseType.IsAssignableFrom(t))
 					return t;

@@ -57,21 +57,19 @@ namespace Android.Widget
 			get => _text;
 			set
 			{
-				var before = _text;
 				_text = value ?? "";
-				TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(new Java.Lang.String(_text), 0, before.Length, _text.Length));
+				TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(new Java.Lang.String(_text)));
 			}
 		}
 
 		public string Hint { get; set; }
-		internal int TextColor { get; private set; }
-		internal string TextAppearance { get; set; }
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
 
 		public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
 
-		public void SetTextColor(Android.Graphics.Color color) => TextColor = color.ToArgb();
-		public void SetTextColor(Android.Content.Res.ColorStateList colors) => TextColor = colors.DefaultColor;
+		// Colours are not drawn on this device.
+		public void SetTextColor(Android.Graphics.Color color) { }
+		public void SetTextColor(Android.Content.Res.ColorStateList colors) { }
 
 		protected internal override void OnFinishInflate()
 		{
@@ -178,7 +176,6 @@ namespace Android.Widget
 
 		internal string Image { get; private set; }
 
-		public void SetImageResource(int resId) => Image = resId == 0 ? null : AppRes.Drawable(resId);
 		public void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => Image = drawable?.Name;
 
 		protected internal override void OnFinishInflate()
@@ -283,7 +280,7 @@ namespace Android.Widget
 		// A tap on a row: a row that handles clicks itself takes it, else the list raises ItemClick.
 		internal void TapRow(int position, bool longTap)
 		{
-			var row = GetChildAt(position) ?? throw new ArgumentOutOfRangeException(nameof(position), "the list shows " + ChildCount + " rows");
+			var row = GetChildAt(position);
 			if (longTap)
 				row.PerformLongClick();
 			else if (!row.PerformClick())
@@ -445,8 +442,6 @@ namespace Android.Database
 	public abstract class DataSetObserver : Java.Lang.Object
 	{
 		public virtual void OnChanged() { }
-
-		public virtual void OnInvalidated() { }
 	}
 }
 
@@ -454,15 +449,12 @@ namespace Android.Text
 {
 	public class TextChangedEventArgs : EventArgs
 	{
-		public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
+		public TextChangedEventArgs(IEnumerable<char> text)
 		{
-			Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount;
+			Text = text;
 		}
 
 		public IEnumerable<char> Text { get; }
-		public int Start { get; }
-		public int BeforeCount { get; }
-		public int AfterCount { get; }
 	}
 
 }
@@ -490,7 +482,6 @@ namespace Android.Graphics
 			_argb = argb;
 		}
 
-		public int ToArgb() => _argb;
 		public override string ToString() => "#" + ((uint)_argb).ToString("X8");
 	}
 }

@@ -39,9 +39,31 @@ namespace AndroidX.AppCompat.App
 	{
 		public AlertDialog(Context context) : base(context) { }
 
-		public class Builder : AlertBuilder<Builder, AlertDialog>
+		// Sets title, message, view and buttons of the dialog that Create hands out.
+		public class Builder : Java.Lang.Object
 		{
-			public Builder(Context context) : base(context, c => new AlertDialog(c)) { }
+			readonly AlertDialog _dialog;
+
+			public Builder(Context context)
+			{
+				_dialog = new AlertDialog(context);
+			}
+
+			public Builder SetTitle(string title) { _dialog.TitleText = title; return this; }
+			public Builder SetMessage(string message) { _dialog.MessageText = message; return this; }
+			public Builder SetView(View view) { _dialog.ContentView = view; return this; }
+
+			Builder Button(DialogButtonType which, string text, Action<IDialogInterface, int> onClick)
+			{
+				_dialog.Buttons[which] = (text, onClick);
+				return this;
+			}
+
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
+			public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Positive, text, (d, w) => listener?.OnClick(d, w));
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
+
+			public AlertDialog Create() => _dialog;
 		}
 	}
 }
@@ -82,7 +104,12 @@ namespace AndroidX.Core.Content
 		}
 
 		public static int GetColor(Context context, int id) => AppRes.Color(id);
-		public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => new Android.Content.Res.ColorStateList(AppRes.Color(id));
+		// The colour must exist (as on a phone); text colours are not drawn here.
+		public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id)
+		{
+			AppRes.Color(id);
+			return new Android.Content.Res.ColorStateList();
+		}
 		public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
 	}
 }
@@ -91,6 +118,7 @@ namespace AndroidX.Core.Widget
 {
 	public static class TextViewCompat
 	{
-		public static void SetTextAppearance(TextView textView, int resId) => textView.TextAppearance = AppRes.Name(resId);
+		// Text styles are not drawn on this device.
+		public static void SetTextAppearance(TextView textView, int resId) { }
 	}
 }

@@ -179,8 +179,6 @@ namespace AndroidX.Fragment.App
 
 		public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.ContainerId == id);
 
-		public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.Tag == tag);
-
 		internal ViewGroup FindContainer(int id) => (Parent != null ? Parent.View : Activity?.ContentRoot)?.FindViewById(id) as ViewGroup;
 
 		// Fragments added here and, below them, their children.
@@ -263,8 +261,8 @@ namespace AndroidX.Fragment.App
 				f.MoveToState(state);
 		}
 
-		// A &lt;fragment&gt; (or FragmentContainerView) in a layout being inflated: the fragment is made, added and gets its view.
-		internal View Inflated(Type type, int id, string tag, ViewGroup parent, bool fragmentTag)
+		// A &lt;fragment&gt; in a layout being inflated: the fragment is made, added and gets its view.
+		internal View Inflated(Type type, int id, string tag, ViewGroup parent)
 		{
 			// A layout inflated again (a fragment's view made anew) gets back the fragment it made before.
 			var f = Added.FirstOrDefault(x => x.FromLayout && x.ContainerId == id && x.GetType() == type && x.View == null);
@@ -275,24 +273,17 @@ namespace AndroidX.Fragment.App
 				f.ContainerId = id;
 				f.Tag = tag;
 			}
-			if (fragmentTag)
-			{
-				f.FromLayout = true;
-				if (!Added.Contains(f))
-					Added.Add(f);
-				f.MoveToState(1);
-				f.CreateView(parent);
-				if (f.View == null)
-					throw new Java.Lang.IllegalStateException("Fragment " + type.Name + " did not create a view.");
-				f.View.Id = id;
-				if (_hostState > 1)
-					MainThread.Post(() => f.MoveToState(_hostState));
-				return f.View;
-			}
-			var container = new Android.Widget.FrameLayout(Activity) { Id = id };
-			f.FragmentManager = null;
-			Enqueue(new FragmentTransaction(this).Add(id, f, tag));
-			return container;
+			f.FromLayout = true;
+			if (!Added.Contains(f))
+				Added.Add(f);
+			f.MoveToState(1);
+			f.CreateView(parent);
+			if (f.View == null)
+				throw new Java.Lang.IllegalStateException("Fragment " + type.Name + " did not create a view.");
+			f.View.Id = id;
+			if (_hostState > 1)
+				MainThread.Post(() => f.MoveToState(_hostState));
+			return f.View;
 		}
 	}
 
@@ -364,9 +355,9 @@ namespace AndroidX.Fragment.App
 				{
 					var id = Ops[i].ContainerId;
 					Ops.RemoveAt(i);
-					var remove = new Lazy<List<(bool, Fragment, int, string)>>(() => _manager.Added.Where(f => f.ContainerId == id).Select(f => (false, f, id, (string)null)).ToList());
-					Ops.InsertRange(i, remove.Value);
-					i += remove.Value.Count - 1;
+					var remove = _manager.Added.Where(f => f.ContainerId == id).Select(f => (false, f, id, (string)null)).ToList();
+					Ops.InsertRange(i, remove);
+					i += remove.Count - 1;
 				}
 		}
 	}

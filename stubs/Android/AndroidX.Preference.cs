@@ -17,7 +17,7 @@ namespace Android.StandIn
 	internal sealed class SharedPrefs : Java.Lang.Object, ISharedPreferences
 	{
 		internal static readonly SharedPrefs Default = new SharedPrefs();
-		readonly Dictionary<string, object> _map = new Dictionary<string, object>();
+		readonly Dictionary<string, string> _map = new Dictionary<string, string>();
 		readonly List<ISharedPreferencesOnSharedPreferenceChangeListener> _listeners = new List<ISharedPreferencesOnSharedPreferenceChangeListener>();
 		string _file;
 
@@ -35,32 +35,27 @@ namespace Android.StandIn
 				if (!File.Exists(_file))
 					return;
 				foreach (var p in JsonDocument.Parse(File.ReadAllText(_file)).RootElement.EnumerateObject())
-				{
-					var v = p.Value;
-					_map[p.Name] = v.ValueKind == JsonValueKind.String ? v.GetString()
-						: v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.False ? v.GetBoolean()
-						: v.TryGetInt32(out var i) ? i : v.TryGetInt64(out var l) ? (object)l : (float)v.GetDouble();
-				}
+					_map[p.Name] = p.Value.GetString();
 			}
 		}
 
-		T Get<T>(string key, T def)
+		public bool Contains(string key) { lock (_map) return _map.ContainsKey(key); }
+
+		public string GetString(string key, string defValue)
 		{
 			lock (_map)
 			{
 				if (_file == null)
 					Load();
-				return _map.TryGetValue(key, out var v) ? (T)Convert.ChangeType(v, typeof(T)) : def;
+				return _map.TryGetValue(key, out var v) ? v : defValue;
 			}
 		}
 
-		public bool Contains(string key) { lock (_map) return _map.ContainsKey(key); }
-		public string GetString(string key, string defValue) => Get(key, defValue);
 		public ISharedPreferencesEditor Edit() => new Editor(this);
 		public void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) { lock (_listeners) _listeners.Add(listener); }
 		public void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) { lock (_listeners) _listeners.Remove(listener); }
 
-		void Write(Dictionary<string, object> puts)
+		void Write(Dictionary<string, string> puts)
 		{
 			var changed = new List<string>();
 			lock (_map)
@@ -69,7 +64,7 @@ namespace Android.StandIn
 					Load();
 				foreach (var kv in puts)
 				{
-					if (kv.Value == null ? !_map.Remove(kv.Key) : _map.TryGetValue(kv.Key, out var old) && old.Equals(kv.Value))
+					if (kv.Value == null ? !_map.Remove(kv.Key) : _map.TryGetValue(kv.Key, out var old) && old == kv.Value)
 						continue;
 					if (kv.Value != null)
 						_map[kv.Key] = kv.Value;
@@ -99,25 +94,24 @@ namespace Android.StandIn
 		sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
 		{
 			readonly SharedPrefs _prefs;
-			readonly Dictionary<string, object> _puts = new Dictionary<string, object>();
+			readonly Dictionary<string, string> _puts = new Dictionary<string, string>();
 
 			public Editor(SharedPrefs prefs)
 			{
 				_prefs = prefs;
 			}
 
-			ISharedPreferencesEditor Put(string key, object value)
+			public ISharedPreferencesEditor PutString(string key, string value)
 			{
 				_puts[key] = value;
 				return this;
 			}
 
-			public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
-			public ISharedPreferencesEditor Remove(string key) => Put(key, null);
+			public ISharedPreferencesEditor Remove(string key) => PutString(key, null);
 
 			public void Apply()
 			{
-				_prefs.Write(new Dictionary<string, object>(_puts));
+				_prefs.Write(new Dictionary<string, string>(_puts));
 				_puts.Clear();
 			}
 		}
@@ -137,13 +131,10 @@ namespace AndroidX.Preference
 
 		public string Key { get; set; }
 		public string Title { get; set; }
-		public string Summary { get; set; }
 		public bool Enabled { get; set; } = true;
-		public bool Visible { get; set; } = true;
 		internal string DefaultValue { get; set; }
 
 		public event EventHandler<PreferenceClickEventArgs> PreferenceClick;
-		public event EventHandler<PreferenceChangeEventArgs> PreferenceChange;
 
 		internal bool Click()
 		{
@@ -154,19 +145,12 @@ namespace AndroidX.Preference
 
 		internal virtual string Parse(string value) => value;
 
-		// The user changed the value: the change listener may refuse it, else it is written to the store.
-		internal void Change(string value)
-		{
-			var v = Parse(value);
-			var e = new PreferenceChangeEventArgs(true, this, new Java.Lang.String(v));
-			PreferenceChange?.Invoke(this, e);
-			if (e.Handled)
-				Persist(v);
-		}
+		// The user changed the value: it is written to the store.
+		internal void Change(string value) => Persist(Parse(value));
 
 		internal void Persist(string v) => SharedPrefs.Default.Edit().PutString(Key, v).Apply();
 
-		internal virtual string Shown() => Summary;
+		internal virtual string Shown() => null;
 
 		public class PreferenceClickEventArgs : EventArgs
 		{
@@ -178,20 +162,6 @@ namespace AndroidX.Preference
 
 			public bool Handled { get; set; }
 			public Preference Preference { get; }
-		}
-
-		public class PreferenceChangeEventArgs : EventArgs
-		{
-			public PreferenceChangeEventArgs(bool handled, Preference preference, Java.Lang.Object newValue)
-			{
-				Handled = handled;
-				Preference = preference;
-				NewValue = newValue;
-			}
-
-			public bool Handled { get; set; }
-			public Preference Preference { get; }
-			public Java.Lang.Object NewValue { get; }
 		}
 	}
 
@@ -248,8 +218,6 @@ namespace AndroidX.Preference
 	// A fragment listing preferences built from Resources/xml; changes are written to the default shared preferences.
 	public abstract class PreferenceFragmentCompat : AndroidX.Fragment.App.Fragment
 	{
-		public const string ArgPreferenceRoot = "androidx.preference.PreferenceFragmentCompat.PREFERENCE_ROOT";
-
 		public PreferenceScreen PreferenceScreen { get; set; }
 
 		public abstract void OnCreatePreferences(Bundle savedInstanceState, string rootKey);
@@ -257,7 +225,7 @@ namespace AndroidX.Preference
 		public override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
-			OnCreatePreferences(savedInstanceState, Arguments?.GetString(ArgPreferenceRoot));
+			OnCreatePreferences(savedInstanceState, null);
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -272,10 +240,7 @@ namespace AndroidX.Preference
 
 		public void SetPreferencesFromResource(int preferencesResId, string rootKey)
 		{
-			var screen = (PreferenceScreen)Build(AppRes.Xml(preferencesResId));
-			if (rootKey != null)
-				screen = screen.FindPreference(rootKey) as PreferenceScreen ?? throw new ArgumentException("Preference object with key " + rootKey + " is not a PreferenceScreen");
-			PreferenceScreen = screen;
+			PreferenceScreen = (PreferenceScreen)Build(AppRes.Xml(preferencesResId));
 		}
 
 		Preference Build(XElement e)
@@ -286,9 +251,7 @@ namespace AndroidX.Preference
 			string A(string n) => (string)(e.Attribute(AppRes.AndroidNs + n) ?? e.Attributes().FirstOrDefault(a => a.Name.LocalName == n));
 			p.Key = A("key");
 			p.Title = AppRes.Text(A("title"));
-			p.Summary = AppRes.Text(A("summary"));
 			p.Enabled = A("enabled") != "false";
-			p.Visible = A("isPreferenceVisible") != "false";
 			p.DefaultValue = A("defaultValue");
 			if (p is ListPreference l)
 			{
@@ -319,8 +282,6 @@ namespace AndroidX.Preference
 			}
 
 			public Preference Preference { get; }
-
-			public override ViewStates Visibility => Preference.Visible ? ViewStates.Visible : ViewStates.Gone;
 
 			internal override string Describe() => (Preference.Key ?? "-") + " \"" + Preference.Title + "\"" + (Preference.Shown() is string s ? ": " + s : "") + (Preference.Enabled ? "" : " (disabled)");
 		}

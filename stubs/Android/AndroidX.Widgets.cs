@@ -158,8 +158,6 @@ namespace AndroidX.RecyclerView.Widget
 
 		public RecyclerView(Context context) : base(context) { }
 
-		public Adapter GetAdapter() => _adapter;
-
 		public event EventHandler<ChildViewAttachedToWindowEventArgs> ChildViewAttachedToWindow;
 
 		public int GetChildAdapterPosition(View child) => _holders.FirstOrDefault(h => h.ItemView == child)?.AdapterPosition ?? -1;
@@ -207,9 +205,9 @@ namespace AndroidX.RecyclerView.Widget
 
 		public abstract class LayoutManager : Java.Lang.Object { }
 
-		public void TapRow(int position, bool longTap)
+		void IRowList.TapRow(int position, bool longTap)
 		{
-			var row = GetChildAt(position) ?? throw new ArgumentOutOfRangeException(nameof(position), "the list shows " + ChildCount + " rows");
+			var row = GetChildAt(position);
 			if (longTap)
 				row.PerformLongClick();
 			else
@@ -261,13 +259,6 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
 		public event EventHandler Refresh;
 
-		// The user pulled to refresh.
-		internal void Pull()
-		{
-			Refreshing = true;
-			Refresh?.Invoke(this, EventArgs.Empty);
-		}
-
 		internal override string Describe() => Refreshing ? "(refreshing)" : null;
 	}
 }
@@ -302,10 +293,8 @@ namespace AndroidX.DrawerLayout.Widget
 			?? throw new ArgumentException("No drawer view found with gravity " + (gravity == AndroidX.Core.View.GravityCompat.Start ? "LEFT" : "RIGHT"));
 
 		public void OpenDrawer(int gravity) => _open.Add(Drawer(gravity));
-		public void CloseDrawer(int gravity) => _open.Remove(Drawer(gravity));
 		public void CloseDrawers() => _open.Clear();
 		internal bool AnyOpen => _open.Count > 0;
-		public bool IsDrawerOpen(int gravity) => _open.Contains(Drawer(gravity));
 
 		IEnumerable<View> IPagedChildren.ShownChildren => Children.Where(c => Gravity(c) == 0 || _open.Contains(c)).ToList();
 

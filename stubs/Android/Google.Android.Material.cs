@@ -74,8 +74,6 @@ namespace Google.Android.Material.Navigation
 
 		protected internal override void OnFinishInflate()
 		{
-			if (Attrs.TryGetValue("app:headerLayout", out var header))
-				AddView(LayoutInflater.From(Context).Inflate(AppRes.Id("layout", AppRes.Ref(header).Value.Name), this, false), 0);
 			if (Attrs.TryGetValue("app:menu", out var menu))
 				new MenuInflater(Context).Inflate(AppRes.Id("menu", AppRes.Ref(menu).Value.Name), _menu);
 		}

@@ -116,7 +116,7 @@ namespace Java.Util
 {
 	public enum CalendarField
 	{
-		Year = 1, Month = 2, DayOfMonth = 5, Hour = 10, HourOfDay = 11, Minute = 12, Second = 13
+		HourOfDay = 11, Minute = 12
 	}
 
 	// The device clock (local time).
@@ -126,18 +126,6 @@ namespace Java.Util
 
 		public static Calendar Instance => new Calendar();
 
-		public int Get(CalendarField field)
-		{
-			switch (field)
-			{
-				case CalendarField.Year: return _time.Year;
-				case CalendarField.Month: return _time.Month - 1;
-				case CalendarField.DayOfMonth: return _time.Day;
-				case CalendarField.Hour: return _time.Hour % 12;
-				case CalendarField.HourOfDay: return _time.Hour;
-				case CalendarField.Minute: return _time.Minute;
-				default: return _time.Second;
-			}
-		}
+		public int Get(CalendarField field) => field == CalendarField.HourOfDay ? _time.Hour : _time.Minute;
 	}
 }

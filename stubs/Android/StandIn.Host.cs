@@ -57,9 +57,8 @@ namespace Android.StandIn
 				AppRes.Load(app);
 				SharedPrefs.Default.Load();
 				var types = app.GetTypes();
-				var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null) ?? typeof(Application);
-				var ctor = appType.GetConstructor(new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) });
-				var application = (Application)(ctor != null ? ctor.Invoke(new object[] { Java.Lang.Object.NewHandle(), Android.Runtime.JniHandleOwnership.DoNotTransfer }) : Activator.CreateInstance(appType));
+				var appType = types.First(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
+				var application = (Application)Activator.CreateInstance(appType, Java.Lang.Object.NewHandle(), Android.Runtime.JniHandleOwnership.DoNotTransfer);
 				Application.Context = application;
 				application.OnCreate();
 				var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
@@ -91,11 +90,7 @@ namespace Android.StandIn
 		{
 			try
 			{
-				MainThread.Invoke(action);
-			}
-			catch (AggregateException e) when (e.InnerException is HostException h)
-			{
-				throw h;
+				Get(() => { action(); return 0; });
 			}
 			catch (AggregateException e)
 			{
@@ -126,12 +121,6 @@ namespace Android.StandIn
 		static void Launch(Intent intent)
 		{
 			var top = Stack.LastOrDefault(a => !a.IsFinishing);
-			var attr = intent.ComponentType.GetCustomAttribute<ActivityAttribute>();
-			if (top != null && top.GetType() == intent.ComponentType && (attr?.LaunchMode == Android.Content.PM.LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop)))
-			{
-				top.PerformNewIntent(intent);
-				return;
-			}
 			if (top != null && top.State == 3)
 				top.PerformPause();
 			var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
@@ -170,7 +159,6 @@ namespace Android.StandIn
 			{
 				var menu = new Android.Views.Menu();
 				top.CreateOptionsMenu(menu);
-				top.OnPrepareOptionsMenu(menu);
 				top.OptionsMenu = menu;
 			}
 		}
@@ -238,12 +226,15 @@ namespace Android.StandIn
 		public static void Item(string idName, int row, bool longTap = false) => Act(() =>
 		{
 			var view = FindShown(idName);
+			if (!(view is AdapterView || view is IRowList))
+				throw new HostException(idName + " is not a list");
+			var count = ((ViewGroup)view).ChildCount;
+			if (row < 0 || row >= count)
+				throw new HostException(idName + " shows " + count + " rows");
 			if (view is AdapterView list)
 				list.TapRow(row, longTap);
-			else if (view is IRowList rows)
-				rows.TapRow(row, longTap);
 			else
-				throw new HostException(idName + " is not a list");
+				((IRowList)view).TapRow(row, longTap);
 		});
 
 		// The back key: closes the dialog in front (if cancelable), else the activity handles it.
@@ -322,10 +313,6 @@ namespace Android.StandIn
 			(tabs.GetTabAt(n) ?? throw new HostException("there are " + tabs.TabCount + " tabs")).Select();
 		});
 
-		// Pulls the shown SwipeRefreshLayout with that id name to refresh.
-		public static void Refresh(string idName) => Act(() =>
-			(FindShown(idName) as AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout ?? throw new HostException(idName + " is not a SwipeRefreshLayout")).Pull());
-
 		// Changes a preference shown on the settings screen (a list entry's value or text, true/false, a text).
 		public static void Pref(string key, string value) => Act(() => FindPref(key).Change(value));
 
@@ -377,7 +364,7 @@ namespace Android.StandIn
 				parts.Add(d.MessageText);
 			if (d is TimePickerDialog t)
 				parts.Add($"time {t.Hour:00}:{t.Minute:00}");
-			foreach (var b in d.Buttons.OrderBy(b => -b.Key))
+			foreach (var b in d.Buttons.OrderByDescending(b => b.Key))
 				parts.Add("[" + (b.Key == DialogButtonType.Positive ? "positive" : b.Key == DialogButtonType.Negative ? "negative" : "neutral") + " \"" + b.Value.Text + "\"]");
 			return parts.Count == 0 ? "(untitled)" : string.Join(" ", parts);
 		}

@@ -140,7 +140,7 @@ namespace Android.StandIn
 
 		public static XElement Xml(int id)
 		{
-			var file = File(id) ?? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x") + " (" + Name(id) + ")");
+			var file = File(id) ?? throw NotFound(id);
 			return XElement.Load(file);
 		}
 
@@ -182,15 +182,7 @@ namespace Android.StandIn
 			return (int)(hex.Length == 6 ? 0xFF000000 | argb : argb);
 		}
 
-		public static int Color(int id)
-		{
-			var e = Value(id);
-			if (e == null && Name(id)?.StartsWith("android:") == true)
-				return FrameworkColor(Name(id));
-			return Color((e ?? throw NotFound(id)).Value);
-		}
-
-		static int FrameworkColor(string name) => name.EndsWith("White", StringComparison.OrdinalIgnoreCase) ? -1 : name.EndsWith("Transparent", StringComparison.OrdinalIgnoreCase) ? 0 : unchecked((int)0xFF000000);
+		public static int Color(int id) => Color((Value(id) ?? throw NotFound(id)).Value);
 
 		public static float Dimension(int id)
 		{
@@ -198,8 +190,7 @@ namespace Android.StandIn
 			var v = e.Value.Trim();
 			var unit = new string(v.SkipWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
 			var n = float.Parse(v.Substring(0, v.Length - unit.Length), CultureInfo.InvariantCulture);
-			var m = Host.Display;
-			return unit == "px" ? n : unit == "sp" ? n * m.ScaledDensity : n * m.Density;
+			return unit == "px" ? n : n * Host.Display.Density;
 		}
 
 		// The resource's own file (drawables are blank: the device keeps their name).
@@ -208,26 +199,6 @@ namespace Android.StandIn
 			if (File(id) == null && Value(id) == null)
 				throw NotFound(id);
 			return Name(id);
-		}
-
-		// Looks an attribute up in a style and its parents (styles the app defines).
-		public static string StyleItem(int styleId, string attrName)
-		{
-			var bare = attrName.StartsWith("android:") ? attrName.Substring(8) : attrName;
-			var style = Value(styleId);
-			var seen = 0;
-			while (style != null && seen++ < 20)
-			{
-				var item = style.Elements("item").FirstOrDefault(i => (string)i.Attribute("name") is string n && (n == attrName || n == bare || n == "android:" + bare));
-				if (item != null)
-					return item.Value.Trim();
-				var parent = (string)style.Attribute("parent");
-				var name = (string)style.Attribute("name");
-				if (parent == null && name.Contains('.'))
-					parent = name.Substring(0, name.LastIndexOf('.'));
-				style = parent == null ? null : Value("style", parent.StartsWith("@style/") ? parent.Substring(7) : parent);
-			}
-			return null;
 		}
 	}
 }

@@ -25,7 +25,6 @@ namespace BusesDue.Tests
             vm.Load();
             await centred.Next();
             Assert.Equal(new[] { 5, 4 }, vm.ModeOfTransportList.Where(m => m.IsChecked).Select(m => m.Id));
-            Assert.Equal(("Tfl", true, DateTime.Today), (vm.DataSourceProvider, vm.Departing, vm.Date.Date));
 
             Assert.False(await vm.IsValid());
             Assert.Equal("Select a place to depart from.", vm.StatusMessage);

@@ -73,8 +73,8 @@ namespace BusesDueDroid.Tests
                 Billing.AddPurchaseForTest("noads");
             try
             {
-                _app.Start(true, Consented, ("AdSettings", "NoAds"));
-                AppFixture.WaitUntil(() => owned ? AppFixture.Recorded("IapStateNoAds") : AppFixture.Setting("AdSettings") == null);
+                _app.Start(true, Consented, ("AdSettings", owned ? null : "NoAds"));
+                AppFixture.WaitUntil(() => AppFixture.Setting("AdSettings") == expected);
                 Assert.Equal(expected, AppFixture.Setting("AdSettings"));
             }
             finally

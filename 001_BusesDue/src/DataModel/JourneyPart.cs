@@ -1,7 +1,7 @@
 namespace BusesDue.DataModel
 {
     /// <summary>
-    /// One leg of a journey; MOTType is the mode id, MOTName the line and MOTDestination where it goes.
+    /// One leg of a journey; MOTType is its kind, MOT_Type the mode id, MOTName the line and MOTDestination where it goes.
     /// </summary>
     public class JourneyPart
     {

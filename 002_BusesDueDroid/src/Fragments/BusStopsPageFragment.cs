@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
+using Google.Android.Material.Navigation;
 using BusesDue.DataModel;
 using BusesDue.Droid.Adapters;
 using BusesDue.Droid.Common;
@@ -64,6 +65,8 @@ namespace BusesDue.Droid.Fragments
         public override void OnResume()
         {
             base.OnResume();
+
+            Activity.FindViewById<NavigationView>(Resource.Id.nav_view).SetCheckedItem(Resource.Id.nav_busstops);
 
             _toggleSearchButton.Click += _toggleSearchButton_Click;
             foreach (var button in _searchTypeButtons)

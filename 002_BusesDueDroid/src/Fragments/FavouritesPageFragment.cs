@@ -6,6 +6,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
+using Google.Android.Material.Navigation;
 using BusesDue.Droid.Adapters;
 using BusesDue.ViewModel;
 
@@ -37,6 +38,8 @@ namespace BusesDue.Droid.Fragments
         public override void OnResume()
         {
             base.OnResume();
+
+            Activity.FindViewById<NavigationView>(Resource.Id.nav_view).SetCheckedItem(Resource.Id.nav_favourites);
 
             _editButton.Click += _editButton_Click;
             _favouritesList.ChildViewAttachedToWindow += _favouritesList_ChildViewAttachedToWindow;

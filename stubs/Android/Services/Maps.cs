@@ -330,13 +330,11 @@ namespace Android.StandIn
         public static GoogleMap Current => Host.Get(() => Fragments.Select(w => w.TryGetTarget(out var f) ? f : null)
             .LastOrDefault(f => f?.Map != null && f.Activity != null && f.Activity == Host.Resumed && f.IsVisible)?.Map);
 
-        public static IReadOnlyList<Marker> Markers(GoogleMap map) => Host.Get(() => map.Markers.ToList());
-
         /// <summary>The user taps marker n (0-based, in the order they were added) of the map on screen.</summary>
         public static void TapMarker(int n)
         {
             var map = Current ?? throw new HostException("no map on screen");
-            Host.Run(() => map.TapMarker(n < map.Markers.Count ? map.Markers[n] : throw new HostException("the map has " + map.Markers.Count + " markers")));
+            Host.Run(() => map.TapMarker(n >= 0 && n < map.Markers.Count ? map.Markers[n] : throw new HostException("the map has " + map.Markers.Count + " markers")));
         }
     }
 }
