@@ -40,7 +40,7 @@ namespace Android.StandIn
 		static readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
 		static readonly Thread _thread;
 		static readonly ActivityListener _httpListener;
-		static int _pending, _httpInFlight;
+		static int _pending, _httpInFlight, _operations;
 		static long _lastActivity = Stopwatch.GetTimestamp();
 		static readonly List<Exception> _crashes = new List<Exception>();
 
@@ -131,14 +131,15 @@ namespace Android.StandIn
 		}
 
 		/// <summary>
-		/// Waits until the UI thread has nothing queued, no HTTP request is in flight and nothing was posted for
-		/// quietMs; gives up after maxMs. Throws if the app crashed meanwhile.
+		/// Waits until the UI thread has nothing queued, no HTTP request is in flight, no async void method started
+		/// on it is still running and nothing was posted for quietMs; gives up after maxMs. Throws if the app crashed
+		/// meanwhile.
 		/// </summary>
 		public static bool WaitIdle(int quietMs = 250, int maxMs = 20000)
 		{
 			var start = Stopwatch.GetTimestamp();
 			bool idle;
-			while (!(idle = Volatile.Read(ref _pending) == 0 && Volatile.Read(ref _httpInFlight) <= 0
+			while (!(idle = Volatile.Read(ref _pending) == 0 && Volatile.Read(ref _httpInFlight) <= 0 && Volatile.Read(ref _operations) <= 0
 				&& Stopwatch.GetElapsedTime(Interlocked.Read(ref _lastActivity)).TotalMilliseconds >= quietMs)
 				&& Stopwatch.GetElapsedTime(start).TotalMilliseconds < maxMs)
 				Thread.Sleep(10);
@@ -159,6 +160,15 @@ namespace Android.StandIn
 			public override void Post(SendOrPostCallback d, object state) => MainThread.Post(() => d(state));
 			public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
 			public override SynchronizationContext CreateCopy() => this;
+
+			// An async void method (the view models' loads) tells its context when it starts and ends.
+			public override void OperationStarted() => Interlocked.Increment(ref _operations);
+
+			public override void OperationCompleted()
+			{
+				Interlocked.Decrement(ref _operations);
+				Touch();
+			}
 		}
 	}
 }
