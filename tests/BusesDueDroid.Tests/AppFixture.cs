@@ -9,7 +9,7 @@ using System.Xml.Linq;
 using Android.StandIn;
 using BusesDue.Droid;
 using BusesDue.Droid.ViewModel;
-using Microsoft.AspNetCore.Builder;
+using BusesDue.Tests;
 using Xunit;
 
 namespace BusesDueDroid.Tests
@@ -20,23 +20,15 @@ namespace BusesDueDroid.Tests
     /// </summary>
     public sealed class AppFixture : IAsyncLifetime
     {
-        private WebApplication _api;
+        public readonly ApiFixture Api = new ApiFixture();
         private readonly string _data = Directory.CreateTempSubdirectory("busesdue-").FullName;
         private readonly Stopwatch _sinceStart = Stopwatch.StartNew();
 
-        public string ApiUrl { get; private set; }
-
-        public async Task InitializeAsync()
-        {
-            _api = BusesDueApi.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
-            await _api.StartAsync();
-            ApiUrl = _api.Urls.First();
-            Environment.SetEnvironmentVariable("BUSESDUE_API_URL", ApiUrl);
-        }
+        public Task InitializeAsync() => Api.InitializeAsync();
 
         public async Task DisposeAsync()
         {
-            await _api.DisposeAsync();
+            await Api.DisposeAsync();
             try
             {
                 Directory.Delete(_data, true);

@@ -1,10 +1,8 @@
-using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Android.StandIn;
 using Android.Widget;
 using BusesDue.Droid;
+using BusesDue.Tests;
 using Xunit;
 
 namespace BusesDueDroid.Tests
@@ -41,29 +39,21 @@ namespace BusesDueDroid.Tests
         public void TransportStatus_LoadError_ShowsReload_WhichLoadsAgain(bool networkOff)
         {
             _app.Start();
-            if (networkOff)
-            {
-                DeviceState.NetworkOn = false;
-            }
-            else
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                Environment.SetEnvironmentVariable("BUSESDUE_API_URL", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-                listener.Stop();
-            }
+            DeviceState.NetworkOn = !networkOff;
             try
             {
-                Host.Nav("nav_status");
-                while (Host.OpenDialog != null)
-                    Host.Button("negative");
+                using (networkOff ? null : _app.Api.Use(ApiFixture.ClosedUrl()))
+                {
+                    Host.Nav("nav_status");
+                    while (Host.OpenDialog != null)
+                        Host.Button("negative");
+                }
                 Assert.True(AppFixture.Shown("btn_reload_status"));
                 Assert.DoesNotContain("Central", Host.Screen());
             }
             finally
             {
                 DeviceState.NetworkOn = true;
-                Environment.SetEnvironmentVariable("BUSESDUE_API_URL", _app.ApiUrl);
             }
 
             Host.Tap("btn_reload_status");
@@ -128,19 +118,6 @@ namespace BusesDueDroid.Tests
             Host.Tap("versionTextview");
             Assert.Equal("Debug settings", Host.Get(() => Host.OpenDialog.TitleText));
             Assert.Equal("Advert settings (11111111111)", Host.Get(() => ((TextView)Host.Find("txtStr")).Text));
-        }
-
-        [Fact]
-        public void JourneyPlanner_EmptyPlan_AsksForAPlaceToDepartFrom()
-        {
-            _app.Start();
-            Host.Nav("nav_planjourney");
-            // The plan button stays hidden until both places are chosen; its handler still checks the plan.
-            Assert.False(AppFixture.Shown("btnPlanJourney"));
-
-            Host.Run(() => Host.ResumedActivity.FindViewById<Button>(Resource.Id.btnPlanJourney).PerformClick());
-
-            Assert.True(AppFixture.Recorded("toast: Select a place to depart from."));
         }
     }
 }

@@ -1,12 +1,11 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Android.StandIn;
 using Android.Widget;
 using BusesDue.DataModel;
 using BusesDue.Droid;
 using BusesDue.Droid.ViewModel;
+using BusesDue.Tests;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Xunit;
@@ -82,12 +81,11 @@ namespace BusesDueDroid.Tests
         [Fact]
         public void NearbyStops_FromTheLocation_ListsTheNearestFirst_ATapOpensTheStop()
         {
-            StartAt(51.5171, -0.2102);
+            StartAt(51.5171, -0.2102, true, ("NumberOfStopsPerMap", "10"));
             Assert.Equal("Click on a bus stop to see arrival times.", Text("text_status_message"));
             var rows = Rows("list_busstops");
-            Assert.Equal(12, rows.Length);
+            Assert.Equal(10, rows.Length);
             Assert.StartsWith("E | LADBROKE GROVE STATION | Towards Notting Hill Gate or Paddington", rows[0]);
-            Assert.StartsWith("M | PADDINGTON STATION", rows[10]);
 
             Host.Item("list_busstops", 0);
             Assert.IsType<BusStopPageActivity>(Host.ResumedActivity);
@@ -133,6 +131,8 @@ namespace BusesDueDroid.Tests
             StartAt(51.5171, -0.2102);
             Search("btn_search_stopcode", "7394");
             Assert.Empty(Rows("list_search_results"));
+            Host.Type("edit_search", "99999");
+            Assert.Equal("Unable to find any results.", Text("text_status_message"));
 
             Host.Type("edit_search", "73941");
             Assert.Equal(new[] { "Ladbroke Grove Station (F) towards Kensal Rise" }, Rows("list_search_results"));
@@ -167,8 +167,10 @@ namespace BusesDueDroid.Tests
             Assert.Equal("E", Text("text_busstop_letter"));
             Assert.Equal("Buses: 52, 452, 23", Text("text_buses"));
             var rows = Rows("list_arrivaltimes");
-            Assert.All(rows, r => Assert.Matches(@"^(52|452) \| Notting Hill Gate Station|^23 \| Paddington Station", r));
+            Assert.All(rows, r => Assert.Matches(@"^((52|452) \| Notting Hill Gate Station|23 \| Paddington Station) \| (Due|1 Min|\d+ Mins)$", r));
             Assert.Contains(rows, r => r.StartsWith("23 |"));
+            var mins = rows.Select(r => r.EndsWith("Due") ? 0 : int.Parse(r.Split(" | ")[2].Split(' ')[0])).ToList();
+            Assert.Equal(mins.OrderBy(m => m), mins);
 
             // Each second counts down; at the end the times are loaded again and it starts again from 3.
             AppFixture.WaitUntil(() => Text("text_more_info") == "Code 73940, updating in 2");
@@ -180,13 +182,13 @@ namespace BusesDueDroid.Tests
         }
 
         [Fact]
-        public void StopPage_ATappedRouteIsHighlighted_SavedForThatStopOnly()
+        public void StopPage_ATappedRouteIsHighlighted_SavedForThatStopOnly_ATimetableShowsClockTimes()
         {
             // Sainsbury's Ladbroke Grove (C): no other test highlights there.
-            OpenNearestStop(51.52495, -0.2142);
+            OpenNearestStop(51.52495, -0.2142, true, ("BusArrivalDisplayType", "Timetable"));
+            Assert.All(Rows("list_arrivaltimes"), r => Assert.Matches(@" \| (Due|\d\d:\d\d)$", r));
             Host.Item("list_arrivaltimes", Array.FindIndex(Rows("list_arrivaltimes"), r => r.StartsWith("452 |")));
-            var rows = Rows("list_arrivaltimes");
-            Assert.All(rows, r => Assert.Equal(!r.StartsWith("452 |"), r.EndsWith("(dimmed)")));
+            Assert.All(Rows("list_arrivaltimes"), r => Assert.Equal(!r.StartsWith("452 |"), r.EndsWith("(dimmed)")));
 
             OpenNearestStop(51.5251, -0.21398, false);
             Assert.Equal("D", Text("text_busstop_letter"));
@@ -195,24 +197,18 @@ namespace BusesDueDroid.Tests
             OpenNearestStop(51.52495, -0.2142, false);
             Assert.Equal("C", Text("text_busstop_letter"));
             Assert.All(Rows("list_arrivaltimes"), r => Assert.Equal(!r.StartsWith("452 |"), r.EndsWith("(dimmed)")));
+            Host.Item("list_arrivaltimes", Array.FindIndex(Rows("list_arrivaltimes"), r => r.StartsWith("452 |")));
+            Assert.DoesNotContain(Rows("list_arrivaltimes"), r => r.EndsWith("(dimmed)"));
         }
 
         [Fact]
         public void StopPage_LoadError_ShowsTryAgain_WhichLoadsTheStop()
         {
             StartAt(51.5171, -0.2102);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Environment.SetEnvironmentVariable("BUSESDUE_API_URL", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-            listener.Stop();
-            try
+            using (_app.Api.Use(ApiFixture.ClosedUrl()))
             {
                 Host.Item("list_busstops", 0);
                 AppFixture.WaitUntil(() => Shown("btn_reload_stop"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("BUSESDUE_API_URL", _app.ApiUrl);
             }
             Assert.Equal("Try again", Text("btn_reload_stop"));
             Assert.Empty(Rows("list_arrivaltimes"));
@@ -264,6 +260,7 @@ namespace BusesDueDroid.Tests
         public void Favourites_AddRenameMoveDelete_KeptAfterARestart()
         {
             OpenNearestStop(51.51712, -0.2102);
+            Host.Menu("menu_add_favourite");
             Host.Menu("menu_add_favourite");
             OpenNearestStop(51.5173, -0.21001, false);
             Host.Menu("menu_add_favourite");

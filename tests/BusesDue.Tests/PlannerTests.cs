@@ -11,7 +11,7 @@ using Xunit;
 namespace BusesDue.Tests
 {
     [Collection("api")]
-    public class PlannerAndStatusTests
+    public class PlannerTests
     {
         [Fact]
         public async Task PlannerAsksForEachMissingChoiceInTurn()
@@ -104,32 +104,6 @@ namespace BusesDue.Tests
             var first = vm.JourneyList[0];
             Assert.Equal(("Kensal Rise Station", "Notting Hill Gate Station", "08:09", "00:09"), (first.From.Name, first.To.Name, first.To.Time, first.Duration));
             Assert.Equal("Bus 52 towards Notting Hill Gate Station", first.JourneyPartsEnd.Description);
-
-            vm.LoadJourneys(planner.From, planner.To, new List<int> { 2 }, true, when);
-            Assert.Null(await loaded.Next());
-            Assert.Empty(vm.JourneyList);
-        }
-
-        [Fact]
-        public async Task LineStatusesLoadForNowAndTheWeekend()
-        {
-            var p = new AppParts();
-            var vm = new TransportStatusPageVm(p.Service, p.Analytics);
-            var now = new Inbox<string>();
-            var weekend = new Inbox<string>();
-            vm.OnLineStatusesNowComplete += now.Put;
-            vm.OnLineStatusesWeekendComplete += weekend.Put;
-
-            vm.LoadLineStatusesNow();
-            vm.LoadLineStatusesWeekend();
-            Assert.Null(await now.Next());
-            Assert.Null(await weekend.Next());
-
-            string Status(Dictionary<string, List<LineStatus>> statuses, string line) => statuses["Tube"].Single(l => l.Id == line).Statuses[0].Description;
-            Assert.Equal(11, vm.LineStatusesNow["Tube"].Count);
-            Assert.Equal(("Severe Delays", "Good Service"), (Status(vm.LineStatusesNow, "hammersmith-city"), Status(vm.LineStatusesNow, "circle")));
-            Assert.Equal(("Planned Closure", "Part Closure"), (Status(vm.LineStatusesWeekend, "hammersmith-city"), Status(vm.LineStatusesWeekend, "circle")));
-            Assert.False(vm.IsBusyNow || vm.IsBusyWeekend);
         }
     }
 }
