@@ -259,6 +259,13 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
 		public event EventHandler Refresh;
 
+		// A user's pull down: the spinner shows and Refresh is raised.
+		internal void Pull()
+		{
+			Refreshing = true;
+			Refresh?.Invoke(this, EventArgs.Empty);
+		}
+
 		internal override string Describe() => Refreshing ? "(refreshing)" : null;
 	}
 }

@@ -313,6 +313,10 @@ namespace Android.StandIn
 			(tabs.GetTabAt(n) ?? throw new HostException("there are " + tabs.TabCount + " tabs")).Select();
 		});
 
+		// Pulls the SwipeRefreshLayout with that id name down.
+		public static void Swipe(string idName) => Act(() =>
+			(FindShown(idName) as AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout ?? throw new HostException(idName + " is no SwipeRefreshLayout")).Pull());
+
 		// Changes a preference shown on the settings screen (a list entry's value or text, true/false, a text).
 		public static void Pref(string key, string value) => Act(() => FindPref(key).Change(value));
 

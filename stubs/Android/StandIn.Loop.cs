@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Threading;
 
 namespace Android.StandIn
@@ -39,8 +40,9 @@ namespace Android.StandIn
 	{
 		static readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
 		static readonly Thread _thread;
-		static readonly ActivityListener _httpListener;
-		static int _pending, _httpInFlight, _operations;
+		static readonly OperationListener _operationListener;
+		static readonly HashSet<int> _openOperations = new HashSet<int>();
+		static int _pending;
 		static long _lastActivity = Stopwatch.GetTimestamp();
 		static readonly List<Exception> _crashes = new List<Exception>();
 
@@ -51,15 +53,7 @@ namespace Android.StandIn
 		{
 			_thread = new Thread(Loop) { IsBackground = true, Name = "main" };
 			_thread.Start();
-			// HTTP requests in flight count as "not idle", as their completions will post here.
-			_httpListener = new ActivityListener
-			{
-				ShouldListenTo = s => s.Name == "System.Net.Http",
-				Sample = (ref ActivityCreationOptions<ActivityContext> o) => ActivitySamplingResult.PropagationData,
-				ActivityStarted = a => { Interlocked.Increment(ref _httpInFlight); Touch(); },
-				ActivityStopped = a => { Interlocked.Decrement(ref _httpInFlight); Touch(); }
-			};
-			ActivitySource.AddActivityListener(_httpListener);
+			_operationListener = new OperationListener();
 		}
 
 		public static SynchronizationContext Context { get; } = new LoopContext();
@@ -131,15 +125,15 @@ namespace Android.StandIn
 		}
 
 		/// <summary>
-		/// Waits until the UI thread has nothing queued, no HTTP request is in flight, no async void method started
-		/// on it is still running and nothing was posted for quietMs; gives up after maxMs. Throws if the app crashed
-		/// meanwhile.
+		/// Waits until the UI thread has nothing queued, every asynchronous operation begun on it (an async method's
+		/// task, Task.Delay, ContinueWith) has ended, and nothing was posted for quietMs; gives up after maxMs. Throws
+		/// if the app crashed meanwhile.
 		/// </summary>
 		public static bool WaitIdle(int quietMs = 250, int maxMs = 20000)
 		{
 			var start = Stopwatch.GetTimestamp();
 			bool idle;
-			while (!(idle = Volatile.Read(ref _pending) == 0 && Volatile.Read(ref _httpInFlight) <= 0 && Volatile.Read(ref _operations) <= 0
+			while (!(idle = Volatile.Read(ref _pending) == 0 && OpenOperations == 0
 				&& Stopwatch.GetElapsedTime(Interlocked.Read(ref _lastActivity)).TotalMilliseconds >= quietMs)
 				&& Stopwatch.GetElapsedTime(start).TotalMilliseconds < maxMs)
 				Thread.Sleep(10);
@@ -160,14 +154,38 @@ namespace Android.StandIn
 			public override void Post(SendOrPostCallback d, object state) => MainThread.Post(() => d(state));
 			public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
 			public override SynchronizationContext CreateCopy() => this;
+		}
 
-			// An async void method (the view models' loads) tells its context when it starts and ends.
-			public override void OperationStarted() => Interlocked.Increment(ref _operations);
+		static int OpenOperations
+		{
+			get { lock (_openOperations) return _openOperations.Count; }
+		}
 
-			public override void OperationCompleted()
+		// The runtime's task events: an asynchronous operation begun on the UI thread (a load that the view models
+		// start and nobody awaits, its HTTP request and the decoding of the reply) is open until its task has ended,
+		// and an async method started here ends only once its last part has run here.
+		sealed class OperationListener : EventListener
+		{
+			protected override void OnEventSourceCreated(EventSource source)
 			{
-				Interlocked.Decrement(ref _operations);
-				Touch();
+				if (source.Name == "System.Threading.Tasks.TplEventSource")
+					EnableEvents(source, EventLevel.Informational, (EventKeywords)0x8); // AsyncCausalityOperation
+			}
+
+			protected override void OnEventWritten(EventWrittenEventArgs e)
+			{
+				if (e.EventName == "TraceOperationBegin" && IsCurrent)
+				{
+					lock (_openOperations)
+						_openOperations.Add((int)e.Payload[0]);
+				}
+				else if (e.EventName == "TraceOperationEnd")
+				{
+					lock (_openOperations)
+						if (!_openOperations.Remove((int)e.Payload[0]))
+							return;
+					Touch();
+				}
 			}
 		}
 	}

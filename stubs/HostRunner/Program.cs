@@ -1,5 +1,5 @@
 // The host runner: starts the app on the Android stand-in as a phone would and plays the user, one command a line
-// (from standard input, or from the file given as argument). See shared/android-stand-in.md for the commands.
+// (from standard input, or from the file given as argument). The README lists the commands.
 using System;
 using System.Globalization;
 using System.IO;
@@ -58,6 +58,7 @@ namespace HostRunner
                 case "menu": Host.Menu(Arg(1)); break;
                 case "back": Host.Back(); break;
                 case "tab": Host.Tab(int.Parse(Arg(1))); break;
+                case "swipe": Host.Swipe(Arg(1)); break;
                 case "button": Host.Button(Arg(1)); break;
                 case "time":
                     var hm = Arg(1).Split(':');

@@ -26,6 +26,8 @@ namespace BusesDueDroid.Tests
             var now = Host.Screen();
             Assert.Contains("row 1: Central | Minor Delays", now);
             Assert.Contains("row 10: Waterloo & City | Good Service", now);
+            Host.Swipe("TransportStatusSwipeContainer");
+            Assert.Equal(now, Host.Screen());
 
             Host.Tab(1);
             var weekend = Host.Screen();
@@ -62,10 +64,11 @@ namespace BusesDueDroid.Tests
         }
 
         [Fact]
-        public void Settings_NewTheme_RecreatesTheActivityWithIt()
+        public void Settings_NewTheme_RecreatesTheActivityWithIt_Once()
         {
             _app.Start();
-            Host.Nav("nav_settings");
+            for (var i = 0; i < 3; i++)
+                Host.Nav("nav_settings");
             var before = Host.ResumedActivity;
 
             Host.Pref("AppThemeSelected", "Dark");
@@ -73,6 +76,8 @@ namespace BusesDueDroid.Tests
             Assert.IsType<MainActivity>(Host.ResumedActivity);
             Assert.NotSame(before, Host.ResumedActivity);
             Assert.Equal("AppTheme_Dark", Host.ThemeName);
+            Host.Back();
+            Assert.Null(Host.ResumedActivity);
         }
 
         [Fact]

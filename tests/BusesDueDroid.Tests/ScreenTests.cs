@@ -47,14 +47,12 @@ namespace BusesDueDroid.Tests
             // A new process would hold no stops from an earlier start.
             Host.Run(() => ViewModelLocator.BusStopsPageVm.BusStopVmList.Clear());
             _app.Start(fresh, stored);
-            AppFixture.WaitUntil(() => Rows("list_busstops").Length > 0);
         }
 
         private void OpenNearestStop(double lat, double lon, bool fresh = true, params (string, string)[] stored)
         {
             StartAt(lat, lon, fresh, stored);
             Host.Item("list_busstops", 0);
-            AppFixture.WaitUntil(() => Rows("list_arrivaltimes").Length > 0);
         }
 
         /// <summary>The rows of a shown list, as the screen lists them.</summary>
@@ -89,7 +87,6 @@ namespace BusesDueDroid.Tests
 
             Host.Item("list_busstops", 0);
             Assert.IsType<BusStopPageActivity>(Host.ResumedActivity);
-            AppFixture.WaitUntil(() => Shown("text_busstop_name"));
             Assert.Equal("Ladbroke Grove Station", Text("text_busstop_name"));
         }
 
@@ -139,7 +136,6 @@ namespace BusesDueDroid.Tests
             Assert.Equal("Bus stop found.", Text("text_status_message"));
 
             Host.Item("list_search_results", 0);
-            AppFixture.WaitUntil(() => Shown("text_busstop_letter"));
             Assert.Equal("F", Text("text_busstop_letter"));
         }
 
@@ -155,7 +151,6 @@ namespace BusesDueDroid.Tests
 
             Host.Item("list_search_results", 0);
             Assert.False(Shown("search_panel"));
-            AppFixture.WaitUntil(() => Rows("list_busstops").FirstOrDefault()?.Contains("PADDINGTON STATION") == true);
             Assert.Contains("PADDINGTON STATION", Rows("list_busstops")[0]);
             Assert.True(AppFixture.Recorded("toast: Loading more bus stops..."));
         }
@@ -179,6 +174,12 @@ namespace BusesDueDroid.Tests
             AppFixture.WaitUntil(() => Host.Get(() => ((ListView)Host.Find("list_arrivaltimes")).Adapter) != times);
             Assert.NotSame(times, Host.Get(() => ((ListView)Host.Find("list_arrivaltimes")).Adapter));
             Assert.Equal("Code 73940, updating in 3", Text("text_more_info"));
+
+            // A pull loads them at once.
+            times = Host.Get(() => ((ListView)Host.Find("list_arrivaltimes")).Adapter);
+            Host.Swipe("swipe_container_arrivaltimes");
+            Assert.NotSame(times, Host.Get(() => ((ListView)Host.Find("list_arrivaltimes")).Adapter));
+            Assert.DoesNotContain("(refreshing)", Host.Screen());
         }
 
         [Fact]
@@ -208,14 +209,12 @@ namespace BusesDueDroid.Tests
             using (_app.Api.Use(ApiFixture.ClosedUrl()))
             {
                 Host.Item("list_busstops", 0);
-                AppFixture.WaitUntil(() => Shown("btn_reload_stop"));
             }
             Assert.Equal("Try again", Text("btn_reload_stop"));
             Assert.Empty(Rows("list_arrivaltimes"));
             Assert.True(AppFixture.Recorded("toast: Problem connecting to server."));
 
             Host.Tap("btn_reload_stop");
-            AppFixture.WaitUntil(() => Rows("list_arrivaltimes").Length > 0);
             Assert.False(Shown("btn_reload_stop"));
             Assert.Equal("Ladbroke Grove Station", Text("text_busstop_name"));
         }
@@ -240,7 +239,6 @@ namespace BusesDueDroid.Tests
             Host.Tab(2);
             Assert.Equal(new[] { "52", "452", "23" }, Rows("list_routes"));
             Host.Item("list_routes", 2);
-            AppFixture.WaitUntil(() => Shown("OutboundButton"));
             Assert.Equal("Route 23 towards", Text("textview_selectroutelabel"));
             Assert.Equal("Paddington Station", Text("OutboundButton"));
 
@@ -251,7 +249,6 @@ namespace BusesDueDroid.Tests
             Assert.Equal(1, Array.FindIndex(stops, r => r.Contains("(background")));
 
             Host.Item("list_busstops", 3);
-            AppFixture.WaitUntil(() => Shown("text_busstop_letter"));
             Assert.Equal("L", Text("text_busstop_letter"));
             Assert.Equal("Paddington Station", Text("text_busstop_name"));
         }
@@ -306,9 +303,7 @@ namespace BusesDueDroid.Tests
             Assert.Equal("Sainsbury's Ladbroke Grove (C) towards Notting Hill Gate or Paddington", Text("fromEditText"));
             Assert.Equal("Paddington Basin, London, W2 1JU", Text("toEditText"));
 
-            AppFixture.WaitUntil(() => Shown("btnPlanJourney"));
             Host.Tap("btnPlanJourney");
-            AppFixture.WaitUntil(() => Rows("journeyList").Length > 0);
             var journeys = Rows("journeyList");
             Assert.Equal(3, journeys.Length);
             Assert.All(journeys, j => Assert.Matches(@"^\d\d:\d\d - \d\d:\d\d  00:06$", j));
@@ -318,6 +313,20 @@ namespace BusesDueDroid.Tests
             var parts = Rows("journeyPartsList");
             Assert.Matches(@"^image tfl_bus \| \d\d:\d\d \| 6 mins \| Sainsbury's Ladbroke Grove \(Stop C\) \| Bus 23 towards Paddington Station$", parts[0]);
             Assert.Matches(@"^\d\d:\d\d \| Paddington Station \(Stop L\)$", parts[1]);
+        }
+
+        [Fact]
+        public void JourneyPlanner_MyLocationWithoutAFix_SetsNoPlace()
+        {
+            // A new process has no position before its first fix.
+            Host.Run(() => ViewModelLocator.JourneyPlannerPageVm.MyLocation = null);
+            _app.Start();
+            Host.Nav("nav_planjourney");
+            Host.Tap("fromEditText");
+
+            Host.Tap("btnMyLocation");
+            Assert.IsType<MainActivity>(Host.ResumedActivity);
+            Assert.Equal("", Text("fromEditText"));
         }
 
         [Fact]
@@ -332,7 +341,6 @@ namespace BusesDueDroid.Tests
 
             Host.Tap("radioButtonNoAds");
             Host.Button("positive");
-            AppFixture.WaitUntil(() => AppFixture.Recorded("toast: Purchase of noads failed."));
             Assert.True(AppFixture.Recorded("toast: Purchase of noads failed."));
             Assert.Null(AppFixture.Setting("AdSettings"));
             Assert.IsType<MainActivity>(Host.ResumedActivity);

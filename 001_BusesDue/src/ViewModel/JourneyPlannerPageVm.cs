@@ -177,12 +177,12 @@ namespace BusesDue.ViewModel
         }
 
         /// <summary>
-        /// Expects MyLocation as "lat,lon", the form written by GetCurrentPositionAsync. If either
-        /// half fails to parse, no place is set, but the busy state and message are still cleared.
+        /// Expects MyLocation as "lat,lon", the form written by GetCurrentPositionAsync. If it is unset or
+        /// either half fails to parse, no place is set, but the busy state and message are still cleared.
         /// </summary>
         public void SetLocation()
         {
-            if (double.TryParse(MyLocation.Split(',')[0], out double lat) && double.TryParse(MyLocation.Split(',')[1], out double lon))
+            if (double.TryParse(MyLocation?.Split(',')[0], out double lat) && double.TryParse(MyLocation.Split(',')[1], out double lon))
                 SetLocation("My location", lat, lon);
 
             SetIsBusy(false);

@@ -45,15 +45,21 @@ namespace BusesDue.Droid.Fragments
             // Marks the settings item in the drawer when returning here by Back, where the drawer
             // selection would otherwise stay on the previous page.
             navigationView.SetCheckedItem(Resource.Id.nav_settings);
+            // Register for the SharedPreferences changed event while in the foreground
+            AndroidX.Preference.PreferenceManager.GetDefaultSharedPreferences(Activity).RegisterOnSharedPreferenceChangeListener(this);
             base.OnResume();
+        }
+
+        public override void OnPause()
+        {
+            AndroidX.Preference.PreferenceManager.GetDefaultSharedPreferences(Activity).UnregisterOnSharedPreferenceChangeListener(this);
+            base.OnPause();
         }
 
         public override void OnCreatePreferences(Bundle savedInstanceState, string rootKey)
         {
 
             SetPreferencesFromResource(Resource.Xml.Preferences_Main, rootKey);
-            // Register for the SharedPreferences changed event while in the foreground
-            AndroidX.Preference.PreferenceManager.GetDefaultSharedPreferences(Activity).RegisterOnSharedPreferenceChangeListener(this);
         }
 
         public void OnSharedPreferenceChanged(ISharedPreferences sharedPreferences, string key)
