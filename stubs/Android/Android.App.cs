@@ -26,10 +26,8 @@ namespace Android.App
 		public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
 	}
 
-	public class Application : ContextWrapper
+	public class Application : Context
 	{
-		public Application() { }
-
 		public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		// The app's Application object (set by the host before OnCreate).
@@ -44,16 +42,11 @@ namespace Android.App
 		public interface IActivityLifecycleCallbacks : Java.Lang.IJavaObject
 		{
 			void OnActivityCreated(Activity activity, Bundle savedInstanceState);
-			void OnActivityStarted(Activity activity);
 			void OnActivityResumed(Activity activity);
-			void OnActivityPaused(Activity activity);
-			void OnActivityStopped(Activity activity);
-			void OnActivitySaveInstanceState(Activity activity, Bundle outState);
-			void OnActivityDestroyed(Activity activity);
 		}
 	}
 
-	public class Activity : ContextWrapper
+	public class Activity : Context
 	{
 		int _themeId;
 		string _title;
@@ -106,15 +99,9 @@ namespace Android.App
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 
-		protected virtual void OnStart() { }
-
 		protected virtual void OnResume() { }
 
 		protected virtual void OnPause() { }
-
-		protected virtual void OnStop() { }
-
-		protected virtual void OnDestroy() { }
 
 		public virtual void OnBackPressed() => Finish();
 
@@ -142,9 +129,7 @@ namespace Android.App
 		internal void PerformStart()
 		{
 			MoveFragments(2);
-			OnStart();
 			State = 2;
-			Notify(c => c.OnActivityStarted(this));
 			MoveFragments(3);
 		}
 
@@ -161,23 +146,18 @@ namespace Android.App
 			MoveFragments(3);
 			OnPause();
 			State = 4;
-			Notify(c => c.OnActivityPaused(this));
 		}
 
 		internal void PerformStop()
 		{
 			MoveFragments(2);
-			OnStop();
 			State = 5;
-			Notify(c => c.OnActivityStopped(this));
 		}
 
 		internal void PerformDestroy()
 		{
 			MoveFragments(0);
-			OnDestroy();
 			State = 6;
-			Notify(c => c.OnActivityDestroyed(this));
 		}
 
 		void Notify(Action<Application.IActivityLifecycleCallbacks> call)
@@ -254,13 +234,8 @@ namespace Android.App
 		}
 	}
 
-	public class AlertDialog : Dialog
-	{
-		public AlertDialog(Context context) : base(context) { }
-	}
-
 	// A time picker; the user's answer comes from the host (Host.Time), or OK keeps the time it opened with.
-	public class TimePickerDialog : AlertDialog
+	public class TimePickerDialog : Dialog
 	{
 		readonly IOnTimeSetListener _listener;
 
@@ -270,7 +245,7 @@ namespace Android.App
 			Hour = hourOfDay;
 			Minute = minute;
 			TitleText = "Set time";
-			Buttons[DialogButtonType.Positive] = ("OK", (d, w) => _listener?.OnTimeSet(new TimePicker(context) { Hour = Hour, Minute = Minute }, Hour, Minute));
+			Buttons[DialogButtonType.Positive] = ("OK", (d, w) => _listener?.OnTimeSet(new TimePicker(context), Hour, Minute));
 			Buttons[DialogButtonType.Negative] = ("Cancel", (d, w) => Cancel());
 		}
 

@@ -18,7 +18,7 @@ namespace Android.Content
 		public Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public virtual Resources Resources => Resources.Instance;
-		public virtual Resources.Theme Theme => Resources.Instance.AppTheme;
+		public virtual Resources.Theme Theme => new Resources.Theme(0);
 		public virtual string PackageName => AppRes.PackageName;
 		public virtual PackageManager PackageManager { get; } = new PackageManager();
 
@@ -33,13 +33,6 @@ namespace Android.Content
 		public virtual void StartActivity(Intent intent) => Host.StartActivity(this, intent);
 	}
 
-	public class ContextWrapper : Context
-	{
-		public ContextWrapper() { }
-
-		public ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
-	}
-
 	[Flags]
 	public enum ActivityFlags
 	{
@@ -52,8 +45,6 @@ namespace Android.Content
 		public const string ActionSend = "android.intent.action.SEND";
 		public const string ExtraEmail = "android.intent.extra.EMAIL";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
-
-		public Intent() { }
 
 		public Intent(string action)
 		{
@@ -72,7 +63,7 @@ namespace Android.Content
 
 		public Intent(Intent o)
 		{
-			Action = o.Action; Data = o.Data; Type = o.Type; Flags = o.Flags; ComponentType = o.ComponentType;
+			Action = o.Action; Data = o.Data; Type = o.Type; ComponentType = o.ComponentType;
 			Extras = o.Extras == null ? null : new Bundle(o.Extras);
 		}
 
@@ -81,11 +72,10 @@ namespace Android.Content
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
 		public string Type { get; set; }
-		public ActivityFlags Flags { get; set; }
 		public Bundle Extras { get; private set; }
 
 		public Intent SetType(string type) { Type = type; return this; }
-		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+		public Intent AddFlags(ActivityFlags flags) => this;
 
 		Intent Put(string name, object value)
 		{
@@ -112,8 +102,6 @@ namespace Android.Content
 
 	public interface IDialogInterface : Java.Lang.IJavaObject
 	{
-		void Cancel();
-		void Dismiss();
 	}
 
 	public interface IDialogInterfaceOnClickListener : Java.Lang.IJavaObject
@@ -138,12 +126,6 @@ namespace Android.Content
 
 	public class DialogClickEventArgs : EventArgs
 	{
-		public DialogClickEventArgs(int which)
-		{
-			Which = which;
-		}
-
-		public int Which { get; }
 	}
 
 	public interface ISharedPreferences : Java.Lang.IJavaObject
@@ -152,7 +134,6 @@ namespace Android.Content
 		string GetString(string key, string defValue);
 		ISharedPreferencesEditor Edit();
 		void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
-		void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
 	}
 
 	public interface ISharedPreferencesEditor : Java.Lang.IJavaObject
@@ -173,7 +154,7 @@ namespace Android.Content.Res
 	[Flags]
 	public enum UiMode
 	{
-		TypeNormal = 1, NightUndefined = 0, NightNo = 0x10, NightYes = 0x20, NightMask = 0x30
+		TypeNormal = 1, NightNo = 0x10, NightYes = 0x20, NightMask = 0x30
 	}
 
 	public class Configuration : Java.Lang.Object
@@ -189,10 +170,6 @@ namespace Android.Content.Res
 	public class Resources : Java.Lang.Object
 	{
 		internal static readonly Resources Instance = new Resources();
-
-		internal Theme AppTheme => new Theme(AppRes.Id("style", Ref((string)AppRes.Manifest?.Element("application")?.Attribute(AppRes.AndroidNs + "theme"))));
-
-		static string Ref(string v) => v == null ? "" : AppRes.Ref(v)?.Name ?? "";
 
 		public Configuration Configuration => Host.Configuration;
 		public Android.Util.DisplayMetrics DisplayMetrics => Host.Display;
@@ -241,22 +218,20 @@ namespace Android.Content.PM
 	[Flags]
 	public enum PackageInfoFlags
 	{
-		Activities = 1, MetaData = 128
 	}
 
 	public enum LaunchMode
 	{
-		Multiple = 0, SingleTop = 1
+		SingleTop = 1
 	}
 
 	public enum ScreenOrientation
 	{
-		Unspecified = -1, Portrait = 1
+		Portrait = 1
 	}
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; internal set; }
 		public string VersionName { get; internal set; }
 	}
 
@@ -268,7 +243,7 @@ namespace Android.Content.PM
 			var m = AppRes.Manifest;
 			if (packageName != AppRes.PackageName)
 				throw new NameNotFoundException(packageName);
-			return new PackageInfo { PackageName = packageName, VersionName = (string)m.Attribute(AppRes.AndroidNs + "versionName") };
+			return new PackageInfo { VersionName = (string)m.Attribute(AppRes.AndroidNs + "versionName") };
 		}
 
 		public class NameNotFoundException : Java.Lang.Exception
@@ -306,8 +281,6 @@ namespace Android.Util
 	public class DisplayMetrics : Java.Lang.Object
 	{
 		public float Density { get; set; } = 1f;
-		public int WidthPixels { get; set; } = 360;
-		public int HeightPixels { get; set; } = 640;
 	}
 }
 

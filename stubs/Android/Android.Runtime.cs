@@ -5,7 +5,7 @@ namespace Android.Runtime
 {
 	public enum JniHandleOwnership
 	{
-		DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2
+		DoNotTransfer = 0
 	}
 
 	// Names the Java member a managed member stands for; connector names the static method giving its native delegate.

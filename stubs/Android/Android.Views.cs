@@ -37,7 +37,6 @@ namespace Android.Views
 		public virtual bool Enabled { get; set; } = true;
 		public float Alpha { get; set; } = 1f;
 		public ViewGroup Parent { get; internal set; }
-		public Android.Content.Res.Resources Resources => Context.Resources;
 		public Android.Graphics.Drawables.Drawable Background { get; set; }
 
 		// Visible, and so are all its parents, up to an activity's window.
@@ -57,12 +56,7 @@ namespace Android.Views
 			return true;
 		}
 
-		public bool PerformLongClick()
-		{
-			var e = new LongClickEventArgs(true);
-			LongClick?.Invoke(this, e);
-			return LongClick != null && e.Handled;
-		}
+		public void PerformLongClick() => LongClick?.Invoke(this, new LongClickEventArgs());
 
 		public virtual View FindViewById(int id) => Id == id ? this : null;
 
@@ -93,12 +87,6 @@ namespace Android.Views
 
 		public class LongClickEventArgs : EventArgs
 		{
-			public LongClickEventArgs(bool handled)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
 		}
 	}
 
@@ -111,14 +99,12 @@ namespace Android.Views
 		public int ChildCount => Children.Count;
 		public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
 
-		public virtual void AddView(View child) => AddView(child, -1);
-
-		public virtual void AddView(View child, int index)
+		public virtual void AddView(View child)
 		{
 			if (child.Parent != null)
 				throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
 			child.Parent = this;
-			Children.Insert(index < 0 ? Children.Count : index, child);
+			Children.Add(child);
 		}
 
 		public virtual void RemoveView(View view)
@@ -199,7 +185,7 @@ namespace Android.Views
 
 		static string Attr(XElement e, string name)
 		{
-			var a = e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && (x.Name.Namespace == AppRes.AndroidNs || name == "layout"));
+			var a = e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && x.Name.Namespace == AppRes.AndroidNs);
 			return a?.Value;
 		}
 
@@ -213,34 +199,22 @@ namespace Android.Views
 		{
 			var name = e.Name.LocalName;
 			var line = ((System.Xml.IXmlLineInfo)e).LineNumber;
-			View view;
-			if (name == "include")
-			{
-				view = Create(AppRes.Xml(RefId(Attr(e, "layout"), "layout")), parent);
-				if (Attr(e, "id") is string incId)
-					view.Id = RefId(incId, "id");
-				if (Attr(e, "visibility") is string vis)
-					view.Visibility = Visibility(vis);
-				return view;
-			}
 			if (name == "fragment")
 			{
 				var fragmentClass = Attr(e, "name");
-				var id = Attr(e, "id") is string fid ? RefId(fid, "id") : 0;
+				var id = RefId(Attr(e, "id"), "id");
 				if (_fragments == null)
 					throw new InflateException("line " + line + ": <" + name + "> needs a FragmentActivity or Fragment to host " + fragmentClass);
-				return _fragments.Inflated(ViewType(fragmentClass, line, typeof(Fragment)), id, Attr(e, "tag"), parent);
+				return _fragments.Inflated(ViewType(fragmentClass, line, typeof(Fragment)), id, parent);
 			}
 			var type = ViewType(name, line, typeof(View));
-			view = (View)Activator.CreateInstance(type, Context);
+			var view = (View)Activator.CreateInstance(type, Context);
 			foreach (var a in e.Attributes())
-				view.Attrs[(a.Name.Namespace == AppRes.AndroidNs ? "android:" : a.Name.Namespace == XNamespace.None ? "" : a.Name.Namespace.NamespaceName.EndsWith("/tools") ? "tools:" : "app:") + a.Name.LocalName] = a.Value;
+				view.Attrs[(a.Name.Namespace == AppRes.AndroidNs ? "android:" : "app:") + a.Name.LocalName] = a.Value;
 			if (Attr(e, "id") is string idRef)
 				view.Id = RefId(idRef, "id");
 			if (Attr(e, "visibility") is string visibility)
 				view.Visibility = Visibility(visibility);
-			if (Attr(e, "enabled") == "false")
-				view.Enabled = false;
 			if (view is ViewGroup group)
 				foreach (var c in e.Elements())
 					group.AddView(Create(c, group));
@@ -248,9 +222,9 @@ namespace Android.Views
 			return view;
 		}
 
-		static ViewStates Visibility(string value) => value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+		static ViewStates Visibility(string value) => value == "gone" ? ViewStates.Gone : ViewStates.Visible;
 
-		// Short names are android.widget/android.view classes; others are the bindings' full names.
+		// Short names are android.widget classes; others are the bindings' full names.
 		static Type ViewType(string javaName, int line, Type baseType)
 		{
 			if (_viewTypes == null)
@@ -262,10 +236,9 @@ namespace Android.Views
 				_viewTypes = types;
 			}
 			var n = (javaName ?? "").ToLowerInvariant();
-			var candidates = n.Contains('.') ? new[] { n } : new[] { "android.widget." + n, "android.views." + n };
-			foreach (var c in candidates)
-				if (_viewTypes.TryGetValue(c, out var t) && baseType.IsAssignableFrom(t))
-					return t;
+			var c = n.Contains('.') ? n : "android.widget." + n;
+			if (_viewTypes.TryGetValue(c, out var type) && baseType.IsAssignableFrom(type))
+				return type;
 			throw new InflateException("Binary XML file line #" + line + ": Error inflating class " + javaName);
 		}
 	}
@@ -278,25 +251,21 @@ namespace Android.Views
 	public interface IMenuItem : Java.Lang.IJavaObject
 	{
 		int ItemId { get; }
-		bool IsChecked { get; }
-		bool IsVisible { get; }
-		bool IsEnabled { get; }
 	}
 
 	public interface IMenu : Java.Lang.IJavaObject
 	{
 		IMenuItem FindItem(int id);
-		IMenuItem Add(int groupId, int itemId, int order, string title);
 	}
 
-	// Inflates Resources/menu/&lt;name&gt;.xml into a menu (items of groups and sub-menus are listed in order).
+	// Inflates Resources/menu/&lt;name&gt;.xml into a menu (items of groups are listed in order).
 	public class MenuInflater : Java.Lang.Object
 	{
 		public MenuInflater(Context context) { }
 
-		public void Inflate(int menuRes, IMenu menu) => Add(AppRes.Xml(menuRes), (Menu)menu, 0, null);
+		public void Inflate(int menuRes, IMenu menu) => Add(AppRes.Xml(menuRes), (Menu)menu);
 
-		static void Add(XElement xml, Menu menu, int groupId, string checkable)
+		static void Add(XElement xml, Menu menu)
 		{
 			foreach (var e in xml.Elements())
 			{
@@ -304,16 +273,10 @@ namespace Android.Views
 				var id = A("id") is string r ? AppRes.Id("id", AppRes.Ref(r).Value.Name, true) : 0;
 				if (e.Name.LocalName == "group")
 				{
-					Add(e, menu, id, A("checkableBehavior"));
+					Add(e, menu);
 					continue;
 				}
-				if (e.Name.LocalName != "item")
-					continue;
-				var item = (MenuItem)menu.Add(groupId, id, 0, AppRes.Text(A("title")));
-				item.Checkable = (A("checkable") ?? (checkable == null || checkable == "none" ? "false" : "true")) == "true";
-				item.SetChecked(A("checked") == "true").SetVisible(A("visible") != "false").SetEnabled(A("enabled") != "false");
-				if (e.Element("menu") is XElement sub)
-					Add(sub, menu, groupId, null);
+				menu.Add(id, AppRes.Text(A("title")));
 			}
 		}
 	}
@@ -323,26 +286,14 @@ namespace Android.Views
 		internal readonly List<MenuItem> Items = new List<MenuItem>();
 		public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
 
-		public IMenuItem Add(int groupId, int itemId, int order, string title)
-		{
-			var item = new MenuItem { ItemId = itemId, GroupId = groupId, Title = title };
-			Items.Add(item);
-			return item;
-		}
+		public void Add(int itemId, string title) => Items.Add(new MenuItem { ItemId = itemId, Title = title });
 	}
 
 	internal class MenuItem : Java.Lang.Object, IMenuItem
 	{
 		public int ItemId { get; set; }
-		public int GroupId { get; set; }
 		public string Title { get; set; }
-		public bool Checkable { get; set; }
 		public bool IsChecked { get; private set; }
-		public bool IsVisible { get; private set; } = true;
-		public bool IsEnabled { get; private set; } = true;
 		public MenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }
-		public MenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
-		public MenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
-		public override string ToString() => Title;
 	}
 }

@@ -21,10 +21,7 @@ namespace Android.Widget
 
 		public Toast(Context context) { }
 
-		public ToastLength Duration { get; set; }
-
-		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { _text = text, Duration = duration };
-		public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.GetString(resId), duration);
+		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { _text = text };
 
 		public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
 
@@ -178,12 +175,6 @@ namespace Android.Widget
 
 		public void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => Image = drawable?.Name;
 
-		protected internal override void OnFinishInflate()
-		{
-			if (Attrs.TryGetValue("android:src", out var src) || Attrs.TryGetValue("app:srcCompat", out src))
-				Image = AppRes.Ref(src)?.Name;
-		}
-
 		internal override string Describe() => Image == null ? null : "image " + Image;
 	}
 
@@ -202,16 +193,11 @@ namespace Android.Widget
 	public class TimePicker : FrameLayout
 	{
 		public TimePicker(Context context) : base(context) { }
-
-		public int Hour { get; internal set; }
-		public int Minute { get; internal set; }
 	}
 
 	public interface IAdapter : Java.Lang.IJavaObject
 	{
 		int Count { get; }
-		Java.Lang.Object GetItem(int position);
-		long GetItemId(int position);
 		View GetView(int position, View convertView, ViewGroup parent);
 		void RegisterDataSetObserver(DataSetObserver observer);
 		void UnregisterDataSetObserver(DataSetObserver observer);
@@ -226,7 +212,6 @@ namespace Android.Widget
 		readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
 
 		public abstract int Count { get; }
-		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 		public void RegisterDataSetObserver(DataSetObserver observer) => _observers.Add(observer);
@@ -242,7 +227,6 @@ namespace Android.Widget
 	public abstract class BaseAdapter<T> : BaseAdapter
 	{
 		public abstract T this[int position] { get; }
-		public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object;
 	}
 
 	// A row per item: the layout (a TextView) inflated and given the item's text.
@@ -275,8 +259,6 @@ namespace Android.Widget
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 
-		internal abstract long ItemId(int position);
-
 		// A tap on a row: a row that handles clicks itself takes it, else the list raises ItemClick.
 		internal void TapRow(int position, bool longTap)
 		{
@@ -290,25 +272,22 @@ namespace Android.Widget
 				if (box != null)
 					box.PerformClick();
 				else
-					RowClicked(row, position);
+					RowClicked(position);
 			}
 		}
 
-		internal virtual void RowClicked(View row, int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, row, position, ItemId(position)));
+		internal virtual void RowClicked(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 
 		internal override string Describe() => ChildCount + " rows";
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			public ItemClickEventArgs(int position)
 			{
-				Parent = parent; View = view; Position = position; Id = id;
+				Position = position;
 			}
 
-			public AdapterView Parent { get; }
-			public View View { get; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 
 	}
@@ -336,8 +315,6 @@ namespace Android.Widget
 			}
 		}
 
-		internal override long ItemId(int position) => _adapter.GetItemId(position);
-
 		void Render()
 		{
 			var old = Children.ToList();
@@ -363,8 +340,6 @@ namespace Android.Widget
 	{
 		int GroupCount { get; }
 		int GetChildrenCount(int groupPosition);
-		long GetGroupId(int groupPosition);
-		long GetChildId(int groupPosition, int childPosition);
 		View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
 		View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
 	}
@@ -400,9 +375,6 @@ namespace Android.Widget
 			Render();
 		}
 
-
-		internal override long ItemId(int position) => _rows[position].Child < 0 ? _adapter.GetGroupId(_rows[position].Group) : _adapter.GetChildId(_rows[position].Group, _rows[position].Child);
-
 		void Render()
 		{
 			RemoveAllViews();
@@ -424,7 +396,7 @@ namespace Android.Widget
 		}
 
 		// Tapping a group row expands or collapses it.
-		internal override void RowClicked(View row, int position)
+		internal override void RowClicked(int position)
 		{
 			var (g, c) = _rows[position];
 			if (c >= 0)

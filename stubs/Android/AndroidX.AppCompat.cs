@@ -30,12 +30,7 @@ namespace AndroidX.AppCompat.App
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
 	}
 
-	public class AppCompatDialog : Android.App.Dialog
-	{
-		public AppCompatDialog(Context context) : base(context) { }
-	}
-
-	public class AlertDialog : AppCompatDialog
+	public class AlertDialog : Android.App.Dialog
 	{
 		public AlertDialog(Context context) : base(context) { }
 
@@ -59,9 +54,9 @@ namespace AndroidX.AppCompat.App
 				return this;
 			}
 
-			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs()));
 			public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => Button(DialogButtonType.Positive, text, (d, w) => listener?.OnClick(d, w));
-			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs()));
 
 			public AlertDialog Create() => _dialog;
 		}
@@ -75,12 +70,6 @@ namespace AndroidX.AppCompat.Widget
 		public Toolbar(Context context) : base(context) { }
 
 		public string Title { get; set; }
-
-		protected internal override void OnFinishInflate()
-		{
-			if (Attrs.TryGetValue("app:title", out var t) || Attrs.TryGetValue("android:title", out t))
-				Title = AppRes.Text(t);
-		}
 
 		internal override string Describe() => Title == null ? null : "\"" + Title + "\"";
 	}

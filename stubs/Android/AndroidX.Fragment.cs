@@ -61,8 +61,6 @@ namespace AndroidX.Fragment.App
 		public Bundle Arguments { get; set; }
 		public bool HasOptionsMenu { get; set; }
 		public View View { get; internal set; }
-		public int Id => ContainerId;
-		public string Tag { get; internal set; }
 		public bool IsAdded => _attached && !Removing;
 		public bool IsVisible => IsAdded && View != null && View.IsShown;
 
@@ -224,7 +222,6 @@ namespace AndroidX.Fragment.App
 						throw new Java.Lang.IllegalStateException("Fragment already added: " + op.Fragment.GetType().Name);
 					op.Fragment.FragmentManager = this;
 					op.Fragment.ContainerId = op.ContainerId;
-					op.Fragment.Tag = op.Tag ?? op.Fragment.Tag;
 					op.Fragment.Removing = false;
 					Added.Add(op.Fragment);
 					op.Fragment.MoveToState(_hostState);
@@ -262,7 +259,7 @@ namespace AndroidX.Fragment.App
 		}
 
 		// A &lt;fragment&gt; in a layout being inflated: the fragment is made, added and gets its view.
-		internal View Inflated(Type type, int id, string tag, ViewGroup parent)
+		internal View Inflated(Type type, int id, ViewGroup parent)
 		{
 			// A layout inflated again (a fragment's view made anew) gets back the fragment it made before.
 			var f = Added.FirstOrDefault(x => x.FromLayout && x.ContainerId == id && x.GetType() == type && x.View == null);
@@ -271,7 +268,6 @@ namespace AndroidX.Fragment.App
 				f = (Fragment)Activator.CreateInstance(type);
 				f.FragmentManager = this;
 				f.ContainerId = id;
-				f.Tag = tag;
 			}
 			f.FromLayout = true;
 			if (!Added.Contains(f))
@@ -290,7 +286,7 @@ namespace AndroidX.Fragment.App
 	public class FragmentTransaction : Java.Lang.Object
 	{
 		readonly FragmentManager _manager;
-		internal readonly List<(bool Add, Fragment Fragment, int ContainerId, string Tag)> Ops = new List<(bool, Fragment, int, string)>();
+		internal readonly List<(bool Add, Fragment Fragment, int ContainerId)> Ops = new List<(bool, Fragment, int)>();
 		internal bool AddToStack;
 		bool _committed;
 
@@ -299,26 +295,22 @@ namespace AndroidX.Fragment.App
 			_manager = manager;
 		}
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
-
-		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+		public FragmentTransaction Add(int containerViewId, Fragment fragment)
 		{
-			Ops.Add((true, fragment, containerViewId, tag));
+			Ops.Add((true, fragment, containerViewId));
 			return this;
 		}
-
-		public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
 
 		// Removes the fragments in that container (when the transaction runs) and adds this one.
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment)
 		{
-			Ops.Add((false, null, containerViewId, null));
-			return Add(containerViewId, fragment, null);
+			Ops.Add((false, null, containerViewId));
+			return Add(containerViewId, fragment);
 		}
 
 		public FragmentTransaction Remove(Fragment fragment)
 		{
-			Ops.Add((false, fragment, fragment.ContainerId, null));
+			Ops.Add((false, fragment, fragment.ContainerId));
 			return this;
 		}
 
@@ -355,7 +347,7 @@ namespace AndroidX.Fragment.App
 				{
 					var id = Ops[i].ContainerId;
 					Ops.RemoveAt(i);
-					var remove = _manager.Added.Where(f => f.ContainerId == id).Select(f => (false, f, id, (string)null)).ToList();
+					var remove = _manager.Added.Where(f => f.ContainerId == id).Select(f => (false, f, id)).ToList();
 					Ops.InsertRange(i, remove);
 					i += remove.Count - 1;
 				}
@@ -389,7 +381,7 @@ namespace AndroidX.Fragment.App
 				FragmentManager.BeginTransaction().Remove(this).CommitAllowingStateLoss();
 		}
 
-		public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
+		public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(0, this).Commit();
 
 		public void Dismiss()
 		{

@@ -53,7 +53,6 @@ namespace Android.StandIn
 
 		public ISharedPreferencesEditor Edit() => new Editor(this);
 		public void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) { lock (_listeners) _listeners.Add(listener); }
-		public void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) { lock (_listeners) _listeners.Remove(listener); }
 
 		void Write(Dictionary<string, string> puts)
 		{
@@ -131,17 +130,11 @@ namespace AndroidX.Preference
 
 		public string Key { get; set; }
 		public string Title { get; set; }
-		public bool Enabled { get; set; } = true;
 		internal string DefaultValue { get; set; }
 
 		public event EventHandler<PreferenceClickEventArgs> PreferenceClick;
 
-		internal bool Click()
-		{
-			var e = new PreferenceClickEventArgs(PreferenceClick != null, this);
-			PreferenceClick?.Invoke(this, e);
-			return e.Handled;
-		}
+		internal void Click() => PreferenceClick?.Invoke(this, new PreferenceClickEventArgs());
 
 		internal virtual string Parse(string value) => value;
 
@@ -154,14 +147,6 @@ namespace AndroidX.Preference
 
 		public class PreferenceClickEventArgs : EventArgs
 		{
-			public PreferenceClickEventArgs(bool handled, Preference preference)
-			{
-				Handled = handled;
-				Preference = preference;
-			}
-
-			public bool Handled { get; set; }
-			public Preference Preference { get; }
 		}
 	}
 
@@ -176,12 +161,8 @@ namespace AndroidX.Preference
 			foreach (var p in Children)
 				if (p.Key == key)
 					return p;
-				else if (p is PreferenceGroup g && g.FindPreference(key) is Preference found)
-					return found;
 			return null;
 		}
-
-		internal IEnumerable<Preference> All() => Children.SelectMany(p => new[] { p }.Concat(p is PreferenceGroup g ? g.All() : Enumerable.Empty<Preference>()));
 	}
 
 	public class PreferenceScreen : PreferenceGroup
@@ -193,8 +174,8 @@ namespace AndroidX.Preference
 	{
 		public ListPreference(Context context) : base(context) { }
 
-		public string[] Entries { get; set; } = new string[0];
-		public string[] EntryValues { get; set; } = new string[0];
+		public string[] Entries { get; set; }
+		public string[] EntryValues { get; set; }
 		public string Value => SharedPrefs.Default.GetString(Key, DefaultValue);
 
 		// The user picks one of the entries (by its value or its text).
@@ -231,7 +212,7 @@ namespace AndroidX.Preference
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			var list = new PreferenceList(Activity);
-			foreach (var p in PreferenceScreen?.All() ?? Enumerable.Empty<Preference>())
+			foreach (var p in PreferenceScreen?.Children ?? Enumerable.Empty<Preference>())
 				list.AddView(new PreferenceRow(Activity, p));
 			return list;
 		}
@@ -245,21 +226,20 @@ namespace AndroidX.Preference
 
 		Preference Build(XElement e)
 		{
-			var type = typeof(Preference).Assembly.GetType("AndroidX.Preference." + e.Name.LocalName.Split('.').Last())
+			var type = typeof(Preference).Assembly.GetType("AndroidX.Preference." + e.Name.LocalName)
 				?? throw new InflateException("Error inflating class " + e.Name.LocalName);
 			var p = (Preference)Activator.CreateInstance(type, (Context)Activity);
-			string A(string n) => (string)(e.Attribute(AppRes.AndroidNs + n) ?? e.Attributes().FirstOrDefault(a => a.Name.LocalName == n));
+			string A(string n) => (string)e.Attribute(AppRes.AndroidNs + n);
 			p.Key = A("key");
 			p.Title = AppRes.Text(A("title"));
-			p.Enabled = A("enabled") != "false";
 			p.DefaultValue = A("defaultValue");
 			if (p is ListPreference l)
 			{
-				l.Entries = A("entries") is string en ? AppRes.Array(AppRes.Id("array", AppRes.Ref(en).Value.Name)) : l.Entries;
-				l.EntryValues = A("entryValues") is string ev ? AppRes.Array(AppRes.Id("array", AppRes.Ref(ev).Value.Name)) : l.EntryValues;
+				l.Entries = AppRes.Array(AppRes.Id("array", AppRes.Ref(A("entries")).Value.Name));
+				l.EntryValues = AppRes.Array(AppRes.Id("array", AppRes.Ref(A("entryValues")).Value.Name));
 			}
 			// A preference shown for the first time stores its default value (Preference.onSetInitialValue).
-			if (p.Key != null && p.DefaultValue != null && !SharedPrefs.Default.Contains(p.Key))
+			if (p.DefaultValue != null && !SharedPrefs.Default.Contains(p.Key))
 				p.Persist(p.Parse(p.DefaultValue));
 			if (p is PreferenceGroup g)
 				foreach (var c in e.Elements())
@@ -283,7 +263,7 @@ namespace AndroidX.Preference
 
 			public Preference Preference { get; }
 
-			internal override string Describe() => (Preference.Key ?? "-") + " \"" + Preference.Title + "\"" + (Preference.Shown() is string s ? ": " + s : "") + (Preference.Enabled ? "" : " (disabled)");
+			internal override string Describe() => Preference.Key + " \"" + Preference.Title + "\"" + (Preference.Shown() is string s ? ": " + s : "");
 		}
 	}
 }

@@ -19,8 +19,6 @@ namespace AndroidX.ViewPager.Widget
 		public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) => throw new NotSupportedException();
 		public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) => throw new NotSupportedException();
 
-		public virtual void StartUpdate(ViewGroup container) { }
-
 		public virtual void FinishUpdate(ViewGroup container) { }
 
 		public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
@@ -78,7 +76,6 @@ namespace AndroidX.ViewPager.Widget
 		{
 			if (_adapter == null || !IsOnWindow())
 				return;
-			_adapter.StartUpdate(this);
 			for (var p = Math.Max(0, _current - _limit); p <= Math.Min(_adapter.Count - 1, _current + _limit); p++)
 				if (!_items.ContainsKey(p))
 					_items[p] = _adapter.InstantiateItem(this, p);
@@ -150,7 +147,7 @@ namespace AndroidX.Fragment.App
 
 namespace AndroidX.RecyclerView.Widget
 {
-	// Creates and binds a holder per row (the rows are its children), again on NotifyDataSetChanged.
+	// Creates and binds a holder per row (the rows are its children).
 	public class RecyclerView : ViewGroup, IRowList
 	{
 		Adapter _adapter;
@@ -166,11 +163,7 @@ namespace AndroidX.RecyclerView.Widget
 
 		public void SetAdapter(Adapter adapter)
 		{
-			if (_adapter != null)
-				_adapter.Changed -= Render;
 			_adapter = adapter;
-			if (_adapter != null)
-				_adapter.Changed += Render;
 			_holders.Clear();
 			Render();
 		}
@@ -178,22 +171,14 @@ namespace AndroidX.RecyclerView.Widget
 		void Render()
 		{
 			RemoveAllViews();
-			var old = _holders.ToList();
-			_holders.Clear();
 			for (var i = 0; i < (_adapter?.ItemCount ?? 0); i++)
 			{
-				var type = _adapter.GetItemViewType(i);
-				// A holder of the same view type is reused for the same row (as recycling would).
-				var h = i < old.Count && old[i].ItemViewType == type ? old[i] : _adapter.OnCreateViewHolder(this, type);
-				h.ItemViewType = type;
+				var h = _adapter.OnCreateViewHolder(this, _adapter.GetItemViewType(i));
 				h.AdapterPosition = i;
 				_holders.Add(h);
 				_adapter.OnBindViewHolder(h, i);
-				h.ItemView.Parent?.RemoveView(h.ItemView);
 				AddView(h.ItemView);
-				// Only a view that was not on the list before is newly attached.
-				if (!old.Contains(h))
-					ChildViewAttachedToWindow?.Invoke(this, new ChildViewAttachedToWindowEventArgs(h.ItemView));
+				ChildViewAttachedToWindow?.Invoke(this, new ChildViewAttachedToWindowEventArgs(h.ItemView));
 			}
 		}
 
@@ -218,13 +203,10 @@ namespace AndroidX.RecyclerView.Widget
 
 		public abstract class Adapter : Java.Lang.Object
 		{
-			internal event Action Changed;
-
 			public abstract int ItemCount { get; }
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
 			public virtual int GetItemViewType(int position) => 0;
-			public void NotifyDataSetChanged() => Changed?.Invoke();
 		}
 
 		public abstract class ViewHolder : Java.Lang.Object
@@ -236,7 +218,6 @@ namespace AndroidX.RecyclerView.Widget
 
 			public View ItemView { get; }
 			public int AdapterPosition { get; internal set; } = -1;
-			public int ItemViewType { get; internal set; }
 		}
 	}
 }
@@ -268,13 +249,12 @@ namespace AndroidX.Core.View
 	public static class GravityCompat
 	{
 		public const int Start = 8388611;
-		public const int End = 8388613;
 	}
 }
 
 namespace AndroidX.DrawerLayout.Widget
 {
-	// Its content, and drawers (children with layout_gravity start or end) shown while open.
+	// Its content, and drawers (children with layout_gravity start) shown while open.
 	public class DrawerLayout : ViewGroup, IPagedChildren
 	{
 		readonly HashSet<View> _open = new HashSet<View>();
@@ -284,9 +264,7 @@ namespace AndroidX.DrawerLayout.Widget
 		static int Gravity(View child)
 		{
 			child.Attrs.TryGetValue("android:layout_gravity", out var g);
-			var parts = (g ?? "").Split('|');
-			return parts.Contains("start") || parts.Contains("left") ? AndroidX.Core.View.GravityCompat.Start
-				: parts.Contains("end") || parts.Contains("right") ? AndroidX.Core.View.GravityCompat.End : 0;
+			return g == "start" ? AndroidX.Core.View.GravityCompat.Start : 0;
 		}
 
 		View Drawer(int gravity) => Children.FirstOrDefault(c => Gravity(c) == gravity)

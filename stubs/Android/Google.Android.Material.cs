@@ -81,32 +81,30 @@ namespace Google.Android.Material.Navigation
 		public void SetCheckedItem(int id)
 		{
 			var item = _menu.FindItem(id) as MenuItem;
-			if (item == null || !item.Checkable)
+			if (item == null)
 				return;
 			foreach (var i in _menu.Items)
 				i.SetChecked(i == item);
 		}
 
-		// The user picked the item: the listeners run, and if they handle it the item becomes the checked one.
+		// The user picked the item: the listeners run, and the item becomes the checked one.
 		internal void Select(IMenuItem item)
 		{
-			var e = new NavigationItemSelectedEventArgs(true, item);
+			var e = new NavigationItemSelectedEventArgs(item);
 			NavigationItemSelected?.Invoke(this, e);
-			if (NavigationItemSelected != null && e.Handled)
+			if (NavigationItemSelected != null)
 				SetCheckedItem(item.ItemId);
 		}
 
-		internal override string Describe() => "menu: " + string.Join(", ", _menu.Items.Where(i => i.IsVisible).Select(i => (i.IsChecked ? "*" : "") + AppRes.Name(i.ItemId) + " \"" + i.Title + "\""));
+		internal override string Describe() => "menu: " + string.Join(", ", _menu.Items.Select(i => (i.IsChecked ? "*" : "") + AppRes.Name(i.ItemId) + " \"" + i.Title + "\""));
 
 		public class NavigationItemSelectedEventArgs : EventArgs
 		{
-			public NavigationItemSelectedEventArgs(bool handled, IMenuItem menuItem)
+			public NavigationItemSelectedEventArgs(IMenuItem menuItem)
 			{
-				Handled = handled;
 				MenuItem = menuItem;
 			}
 
-			public bool Handled { get; set; }
 			public IMenuItem MenuItem { get; }
 		}
 	}

@@ -9,7 +9,6 @@ namespace Java.Lang
 {
 	public interface IJavaObject : IDisposable
 	{
-		IntPtr Handle { get; }
 	}
 
 	// A Java peer. Its handle is a number the host hands out; GetObject finds the peer again by it.
@@ -55,12 +54,7 @@ namespace Java.Lang
 		public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
 			=> GetObject<T>(handle, transfer);
 
-		public void Dispose()
-		{
-			Dispose(true);
-		}
-
-		protected virtual void Dispose(bool disposing) { }
+		public void Dispose() { }
 	}
 
 	public interface ICharSequence : IJavaObject, IEnumerable<char>
@@ -81,23 +75,13 @@ namespace Java.Lang
 		public override string ToString() => _value;
 	}
 
-	public class Throwable : System.Exception, IJavaObject
+	public class Throwable : System.Exception
 	{
-		public Throwable() { }
-
 		public Throwable(string message) : base(message) { }
-
-		public Throwable(string message, System.Exception cause) : base(message, cause) { }
-
-		public IntPtr Handle => IntPtr.Zero;
-
-		public void Dispose() { }
 	}
 
 	public class Exception : Throwable
 	{
-		public Exception() { }
-
 		public Exception(string message) : base(message) { }
 	}
 

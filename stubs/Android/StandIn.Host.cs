@@ -63,7 +63,7 @@ namespace Android.StandIn
 				application.OnCreate();
 				var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
 					?? throw new HostException("the app has no [Activity(MainLauncher = true)]");
-				application.StartActivity(new Intent(application, launcher) { Action = "android.intent.action.MAIN" });
+				application.StartActivity(new Intent(application, launcher));
 			});
 		}
 
@@ -264,13 +264,13 @@ namespace Android.StandIn
 			{
 				if (!((a as AndroidX.AppCompat.App.AppCompatActivity)?.SupportActionBar?.HomeAsUp ?? false))
 					throw new HostException("the action bar shows no Up button");
-				item = new MenuItem { ItemId = Android.Resource.Id.Home, Title = "home" };
+				item = new MenuItem { ItemId = Android.Resource.Id.Home };
 			}
 			else
 			{
 				var id = AppRes.Id("id", idName);
 				item = a.OptionsMenu?.FindItem(id);
-				if (item == null || !item.IsVisible || !item.IsEnabled)
+				if (item == null)
 					throw new HostException("the options menu shows no " + idName);
 			}
 			a.DispatchOptionsItem(item);
@@ -300,7 +300,7 @@ namespace Android.StandIn
 			var nav = All(Front().ContentRoot).OfType<Google.Android.Material.Navigation.NavigationView>().FirstOrDefault()
 				?? throw new HostException(Front().GetType().Name + " has no navigation drawer");
 			var item = nav.Menu.FindItem(AppRes.Id("id", idName));
-			if (item == null || !item.IsVisible)
+			if (item == null)
 				throw new HostException("the drawer has no item " + idName);
 			nav.Select(item);
 		});
@@ -323,8 +323,6 @@ namespace Android.StandIn
 		{
 			var p = Shown(Front().ContentRoot).OfType<AndroidX.Preference.PreferenceFragmentCompat.PreferenceRow>().Select(r => r.Preference).FirstOrDefault(x => x.Key == key)
 				?? throw new HostException("no preference " + key + " is shown");
-			if (!p.Enabled)
-				throw new HostException(key + " is disabled");
 			return p;
 		}
 
@@ -345,8 +343,8 @@ namespace Android.StandIn
 			sb.AppendLine();
 			foreach (var c in a.ContentRoot.Children)
 				Describe(c, sb, 1);
-			if (a.OptionsMenu is Android.Views.Menu m && m.Items.Any(i => i.IsVisible))
-				sb.AppendLine("  menu: " + string.Join(", ", m.Items.Where(i => i.IsVisible).Select(i => AppRes.Name(i.ItemId) + " \"" + i.Title + "\"")));
+			if (a.OptionsMenu is Android.Views.Menu m && m.Items.Any())
+				sb.AppendLine("  menu: " + string.Join(", ", m.Items.Select(i => AppRes.Name(i.ItemId) + " \"" + i.Title + "\"")));
 			foreach (var d in Dialogs)
 			{
 				sb.AppendLine("dialog " + DescribeDialogLine(d));

@@ -20,7 +20,6 @@ namespace Android.StandIn
 		static int _nextId = 0x7f7f0000;
 
 		public static Assembly App { get; private set; }
-		public static string Folder { get; private set; }
 		public static XElement Manifest { get; private set; }
 		public static string PackageName => (string)Manifest?.Attribute("package");
 
@@ -28,17 +27,14 @@ namespace Android.StandIn
 		public static void Load(Assembly app)
 		{
 			App = app;
-			Folder = Path.GetDirectoryName(app.Location);
+			var folder = Path.GetDirectoryName(app.Location);
 			_names.Clear(); _ids.Clear(); _values.Clear(); _files.Clear();
 			var res = app.GetTypes().FirstOrDefault(t => t.Name == "Resource" && t.GetNestedType("Id") != null)
 				?? throw new InvalidOperationException("the app has no Resource class");
 			AddIds(res, false);
 			AddIds(typeof(Android.Resource), true);
-			var manifest = new[] { "AndroidManifest.xml", Path.Combine("Properties", "AndroidManifest.xml") }
-				.Select(p => Path.Combine(Folder, p)).FirstOrDefault(System.IO.File.Exists)
-				?? throw new InvalidOperationException("AndroidManifest.xml is not next to the app");
-			Manifest = XElement.Load(manifest);
-			var resDir = Path.Combine(Folder, "Resources");
+			Manifest = XElement.Load(Path.Combine(folder, "Properties", "AndroidManifest.xml"));
+			var resDir = Path.Combine(folder, "Resources");
 			foreach (var dir in Directory.GetDirectories(resDir))
 			{
 				var kind = Path.GetFileName(dir).ToLowerInvariant();
@@ -48,9 +44,8 @@ namespace Android.StandIn
 						foreach (var e in XElement.Load(file).Elements())
 							_values[(ValueKind(e), Norm((string)e.Attribute("name")))] = e;
 				}
-				else if (!kind.StartsWith("values"))
+				else
 				{
-					kind = kind.Split('-')[0];
 					foreach (var file in Directory.GetFiles(dir))
 						_files.TryAdd((kind, Norm(Path.GetFileName(file).Split('.')[0])), file);
 				}
@@ -75,14 +70,10 @@ namespace Android.StandIn
 		static string ValueKind(XElement e)
 		{
 			var n = e.Name.LocalName;
-			if (n == "item")
-				n = (string)e.Attribute("type") ?? "item";
 			switch (n)
 			{
-				case "string-array": case "integer-array": return "array";
+				case "string-array": return "array";
 				case "dimen": return "dimension";
-				case "attr": return "attribute";
-				case "bool": return "boolean";
 				default: return n;
 			}
 		}
@@ -150,8 +141,8 @@ namespace Android.StandIn
 		public static string Text(string value)
 		{
 			var r = Ref(value);
-			if (r == null || r.Value.Kind != "string")
-				return value?.Replace("\\'", "'").Replace("\\n", "\n");
+			if (r == null)
+				return value;
 			return String(Id("string", r.Value.Name));
 		}
 
@@ -169,17 +160,11 @@ namespace Android.StandIn
 			return e.Elements("item").Select(i => Text(i.Value)).ToArray();
 		}
 
-		// A colour value "#rgb", "#rrggbb" or "#aarrggbb", or a reference to one, as ARGB.
+		// A colour value "#rrggbb", as ARGB.
 		public static int Color(string value)
 		{
-			var r = Ref(value);
-			if (r != null)
-				return Color(Id(r.Value.Kind, r.Value.Name));
-			var hex = value.Trim().TrimStart('#');
-			if (hex.Length <= 4)
-				hex = string.Concat(hex.Select(c => new string(c, 2)));
-			var argb = uint.Parse(hex, NumberStyles.HexNumber);
-			return (int)(hex.Length == 6 ? 0xFF000000 | argb : argb);
+			var argb = uint.Parse(value.Trim().TrimStart('#'), NumberStyles.HexNumber);
+			return (int)(0xFF000000 | argb);
 		}
 
 		public static int Color(int id) => Color((Value(id) ?? throw NotFound(id)).Value);
@@ -190,13 +175,13 @@ namespace Android.StandIn
 			var v = e.Value.Trim();
 			var unit = new string(v.SkipWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
 			var n = float.Parse(v.Substring(0, v.Length - unit.Length), CultureInfo.InvariantCulture);
-			return unit == "px" ? n : n * Host.Display.Density;
+			return n * Host.Display.Density;
 		}
 
 		// The resource's own file (drawables are blank: the device keeps their name).
 		public static string Drawable(int id)
 		{
-			if (File(id) == null && Value(id) == null)
+			if (File(id) == null)
 				throw NotFound(id);
 			return Name(id);
 		}

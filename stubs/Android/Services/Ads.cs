@@ -177,9 +177,9 @@ namespace Android.Gms.Ads.Interstitial
                 foreach (var method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var register = method.GetCustomAttribute<RegisterAttribute>(false);
-                    if (register?.Name != javaName || register.Connector == null)
+                    if (register?.Name != javaName)
                         continue;
-                    var connector = type.GetMethod(register.Connector.Split(':')[0], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                    var connector = type.GetMethod(register.Connector, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     var native = (Delegate)connector.Invoke(null, null);
                     try
                     {

@@ -20,7 +20,7 @@ namespace Autofac.Extras.CommonServiceLocator
         // ServiceLocatorImplBase turns any failure here (e.g. an unregistered type) into an ActivationException.
         protected override object DoGetInstance(Type serviceType, string key)
         {
-            return key == null ? _container.Resolve(serviceType) : _container.ResolveNamed(key, serviceType);
+            return _container.Resolve(serviceType);
         }
 
         protected override IEnumerable<object> DoGetAllInstances(Type serviceType)

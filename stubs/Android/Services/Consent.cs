@@ -10,13 +10,11 @@ namespace Xamarin.Google.UserMesssagingPlatform
 {
     public class FormError : Java.Lang.Object
     {
-        public FormError(int errorCode, string message)
+        public FormError(string message)
         {
-            ErrorCode = errorCode;
             Message = message;
         }
 
-        public int ErrorCode { get; }
         public string Message { get; }
     }
 
@@ -113,7 +111,7 @@ namespace Xamarin.Google.UserMesssagingPlatform
                 if (online)
                     onSuccess.OnConsentInfoUpdateSuccess();
                 else
-                    onFailure.OnConsentInfoUpdateFailure(new FormError(2, "No internet connection."));
+                    onFailure.OnConsentInfoUpdateFailure(new FormError("No internet connection."));
             });
         }
     }

@@ -30,10 +30,5 @@ namespace Plugin.CurrentActivity
 
         public void OnActivityCreated(Activity activity, Bundle savedInstanceState) => Activity = activity;
         public void OnActivityResumed(Activity activity) => Activity = activity;
-        public void OnActivityStarted(Activity activity) { }
-        public void OnActivityPaused(Activity activity) { }
-        public void OnActivityStopped(Activity activity) { }
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState) { }
-        public void OnActivityDestroyed(Activity activity) { }
     }
 }

@@ -16,9 +16,9 @@ namespace Xamarin.Essentials
 {
     using Android.StandIn;
 
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, ConstrainedInternet, Internet }
 
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Connectivity
     {

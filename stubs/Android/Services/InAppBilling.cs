@@ -6,11 +6,11 @@ using System.Threading.Tasks;
 
 namespace Plugin.InAppBilling
 {
-    public enum ItemType { InAppPurchase, Subscription }
+    public enum ItemType { InAppPurchase }
 
-    public enum PurchaseState { Purchased, Canceled, Purchasing, Failed, Restored, Deferred, PaymentPending, Unknown }
+    public enum PurchaseState { Purchased, Canceled, Failed }
 
-    public enum PurchaseError { BillingUnavailable, UserCancelled, ItemUnavailable, GeneralError, AlreadyOwned, ServiceUnavailable }
+    public enum PurchaseError { }
 
     public class InAppBillingProduct
     {
@@ -31,11 +31,6 @@ namespace Plugin.InAppBilling
     public class InAppBillingPurchaseException : Exception
     {
         public PurchaseError PurchaseError { get; }
-
-        public InAppBillingPurchaseException(PurchaseError error, string message = null) : base(message ?? error.ToString())
-        {
-            PurchaseError = error;
-        }
     }
 
     public interface IInAppBilling

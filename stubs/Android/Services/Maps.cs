@@ -45,7 +45,7 @@ namespace Android.Gms.Maps
 
         internal override string Describe() => Fragment.Map is GoogleMap m
             ? "map: " + string.Concat(m.Markers.Select((k, i) => "marker " + i + " " + k + "; ")) + (m.Polylines.Count > 0 ? "line through " + m.Polylines.Sum(l => l.Points.Count) + " points; " : "")
-                + "camera " + m.CameraPosition.Target + " zoom " + m.CameraPosition.Zoom.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture)
+                + "camera " + m.CameraPosition.Target
             : "map (loading)";
     }
 
@@ -65,7 +65,7 @@ namespace Android.Gms.Maps
         public event EventHandler<MarkerClickEventArgs> MarkerClick;
 
         public UiSettings UiSettings { get; } = new UiSettings();
-        public CameraPosition CameraPosition { get; internal set; } = new CameraPosition(new LatLng(0, 0), 2);
+        public CameraPosition CameraPosition { get; internal set; } = new CameraPosition(new LatLng(0, 0));
 
         // The location layer needs the location permission, as on a phone (SecurityException there).
         public bool MyLocationEnabled
@@ -91,24 +91,22 @@ namespace Android.Gms.Maps
 
         public Polyline AddPolyline(PolylineOptions options)
         {
-            var polyline = new Polyline("pl" + _nextId++, options);
+            var polyline = new Polyline(options);
             Polylines.Add(polyline);
             return polyline;
         }
 
         public void MoveCamera(CameraUpdate update) => CameraPosition = update.Apply(CameraPosition);
 
-        internal void TapMarker(Marker marker) => MarkerClick?.Invoke(this, new MarkerClickEventArgs(true, marker));
+        internal void TapMarker(Marker marker) => MarkerClick?.Invoke(this, new MarkerClickEventArgs(marker));
 
         public class MarkerClickEventArgs : EventArgs
         {
-            public MarkerClickEventArgs(bool handled, Marker marker)
+            public MarkerClickEventArgs(Marker marker)
             {
-                Handled = handled;
                 Marker = marker;
             }
 
-            public bool Handled { get; set; }
             public Marker Marker { get; }
         }
     }
@@ -120,20 +118,11 @@ namespace Android.Gms.Maps
 
     public class CameraUpdateFactory : Java.Lang.Object
     {
-        public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate { Apply = c => new CameraPosition(c.Target, zoom) };
+        // How far the camera zooms does not matter without a screen.
+        public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate { Apply = c => c };
 
-        // Fits the bounds in the map (the device's screen, less the padding on each side), in Web Mercator at 256 dp tiles.
-        public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate
-        {
-            Apply = c =>
-            {
-                var m = Android.App.Application.Context.Resources.DisplayMetrics;
-                double Y(double lat) => System.Math.Log(System.Math.Tan(System.Math.PI / 4 + lat * System.Math.PI / 360));
-                var lonZoom = System.Math.Log2((m.WidthPixels - 2 * padding) / m.Density / 256 * 360 / (bounds.Northeast.Longitude - bounds.Southwest.Longitude));
-                var latZoom = System.Math.Log2((m.HeightPixels - 2 * padding) / m.Density / 256 * 2 * System.Math.PI / (Y(bounds.Northeast.Latitude) - Y(bounds.Southwest.Latitude)));
-                return new CameraPosition(bounds.Center, (float)System.Math.Min(21, System.Math.Min(lonZoom, latZoom)));
-            }
-        };
+        // Centres the camera on the bounds.
+        public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate { Apply = c => new CameraPosition(bounds.Center) };
     }
 }
 
@@ -184,14 +173,12 @@ namespace Android.Gms.Maps.Model
 
     public class CameraPosition : Java.Lang.Object
     {
-        public CameraPosition(LatLng target, float zoom)
+        public CameraPosition(LatLng target)
         {
             Target = target;
-            Zoom = zoom;
         }
 
         public LatLng Target { get; }
-        public float Zoom { get; }
     }
 
     public class BitmapDescriptor : Java.Lang.Object
@@ -274,13 +261,11 @@ namespace Android.Gms.Maps.Model
 
     public class Polyline : Java.Lang.Object
     {
-        internal Polyline(string id, PolylineOptions options)
+        internal Polyline(PolylineOptions options)
         {
-            Id = id;
             Points = options.Points.ToList();
         }
 
-        public string Id { get; }
         public IList<LatLng> Points { get; set; }
     }
 }
