@@ -134,6 +134,7 @@ namespace Android.Content
 		string GetString(string key, string defValue);
 		ISharedPreferencesEditor Edit();
 		void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
+		void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
 	}
 
 	public interface ISharedPreferencesEditor : Java.Lang.IJavaObject

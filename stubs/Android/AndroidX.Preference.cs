@@ -53,6 +53,7 @@ namespace Android.StandIn
 
 		public ISharedPreferencesEditor Edit() => new Editor(this);
 		public void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) { lock (_listeners) _listeners.Add(listener); }
+		public void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) { lock (_listeners) _listeners.Remove(listener); }
 
 		void Write(Dictionary<string, string> puts)
 		{

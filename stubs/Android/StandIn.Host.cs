@@ -84,7 +84,7 @@ namespace Android.StandIn
 		}
 
 		// Waits until the app is idle (see MainThread.WaitIdle), e.g. after "wait MS".
-		public static void Idle(int quietMs = 250) => MainThread.WaitIdle(quietMs);
+		public static void Idle() => MainThread.WaitIdle();
 
 		static void Act(Action action)
 		{

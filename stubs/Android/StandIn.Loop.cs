@@ -129,7 +129,7 @@ namespace Android.StandIn
 		/// task, Task.Delay, ContinueWith) has ended, and nothing was posted for quietMs; gives up after maxMs. Throws
 		/// if the app crashed meanwhile.
 		/// </summary>
-		public static bool WaitIdle(int quietMs = 250, int maxMs = 20000)
+		public static bool WaitIdle(int quietMs = 50, int maxMs = 20000)
 		{
 			var start = Stopwatch.GetTimestamp();
 			bool idle;
@@ -163,7 +163,9 @@ namespace Android.StandIn
 
 		// The runtime's task events: an asynchronous operation begun on the UI thread (a load that the view models
 		// start and nobody awaits, its HTTP request and the decoding of the reply) is open until its task has ended,
-		// and an async method started here ends only once its last part has run here.
+		// and an async method started here ends only once its last part has run here. An async lambda handed to
+		// Task.Run (its Task.Unwrap) goes on in the background and posts nothing back: the app's delayed purchase
+		// check is not waited for.
 		sealed class OperationListener : EventListener
 		{
 			protected override void OnEventSourceCreated(EventSource source)
@@ -174,7 +176,7 @@ namespace Android.StandIn
 
 			protected override void OnEventWritten(EventWrittenEventArgs e)
 			{
-				if (e.EventName == "TraceOperationBegin" && IsCurrent)
+				if (e.EventName == "TraceOperationBegin" && IsCurrent && (string)e.Payload[1] != "Task.Unwrap")
 				{
 					lock (_openOperations)
 						_openOperations.Add((int)e.Payload[0]);
