@@ -50,8 +50,8 @@ namespace BusesDue.Droid
 
         /// <summary>
         /// async void: the caller cannot await this, and exceptions are not returned to it. The
-        /// callback runs after a permission request whatever the user chose, and is not called when
-        /// permission was already granted.
+        /// callback runs after a permission request only when the user granted it, and is not
+        /// called when permission was already granted.
         /// </summary>
         public static async void CheckAppLocationPremissionGranted(this AndroidX.Fragment.App.Fragment fragment, IAlertService alertService, Action permissionGrantedCallback) {
 
@@ -63,7 +63,8 @@ namespace BusesDue.Droid
 
                 status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
 
-                permissionGrantedCallback();
+                if (status == PermissionStatus.Granted)
+                    permissionGrantedCallback();
             }
         }
 

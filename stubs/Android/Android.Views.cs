@@ -135,6 +135,7 @@ namespace Android.Views
 	{
 		readonly View _view;
 		float? _alpha;
+		Java.Lang.IRunnable _endAction;
 
 		internal ViewPropertyAnimator(View view)
 		{
@@ -143,12 +144,14 @@ namespace Android.Views
 
 		public ViewPropertyAnimator Alpha(float value) { _alpha = value; return this; }
 		public ViewPropertyAnimator SetDuration(long duration) => this;
+		public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable) { _endAction = runnable; return this; }
 
-		// The animation ends at once: the view takes its end values.
+		// The animation ends at once: the view takes its end values, then the end action runs.
 		public void Start()
 		{
 			if (_alpha.HasValue)
 				_view.Alpha = _alpha.Value;
+			_endAction?.Run();
 		}
 	}
 

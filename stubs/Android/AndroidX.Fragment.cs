@@ -48,6 +48,7 @@ namespace AndroidX.Fragment.App
 		internal int ContainerId;
 		internal bool FromLayout;
 		internal bool Removing;
+		internal int PagerPosition = -1;
 		bool _attached;
 		FragmentManager _child;
 

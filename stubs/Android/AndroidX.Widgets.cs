@@ -123,8 +123,13 @@ namespace AndroidX.Fragment.App
 		{
 			if (_fragments.TryGetValue(position, out var f))
 				return f;
+			// A pager made again gets back, as its saved state would give them, the pages that its manager has kept.
+			f = _manager.Added.FirstOrDefault(x => x.ContainerId == container.Id && x.PagerPosition == position);
+			if (f != null)
+				return _fragments[position] = f;
 			f = GetItem(position) ?? throw new NullReferenceException("GetItem(" + position + ") returned null");
 			_fragments[position] = f;
+			f.PagerPosition = position;
 			(_transaction ??= _manager.BeginTransaction()).Add(container.Id, f);
 			return f;
 		}

@@ -11,6 +11,23 @@ namespace Java.Lang
 	{
 	}
 
+	public interface IRunnable : IJavaObject
+	{
+		void Run();
+	}
+
+	public class Runnable : Object, IRunnable
+	{
+		readonly Action _handler;
+
+		public Runnable(Action handler)
+		{
+			_handler = handler;
+		}
+
+		public void Run() => _handler();
+	}
+
 	// A Java peer. Its handle is a number the host hands out; GetObject finds the peer again by it.
 	public class Object : IJavaObject
 	{

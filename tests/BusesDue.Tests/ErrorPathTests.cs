@@ -43,6 +43,38 @@ namespace BusesDue.Tests
         }
 
         [Fact]
+        public async Task SearchesWithoutTextOrThatFailAtOnce_LeaveTheSearchFree()
+        {
+            var p = new AppParts();
+            var search = new BusStopsPageVm(p.Service, p.Storage, p.Analytics, null).SearchControlVm;
+            var planner = new JourneyPlannerPageVm(p.Service, p.Storage, p.Analytics);
+            var done = new Inbox<bool>();
+            search.OnSearchComplete += () => done.Put(true);
+
+            // A cleared search box searches nothing.
+            search.Search(null, false);
+            planner.SearchStop(null, false);
+            planner.SearchAddress(null, false);
+            Assert.False(search.IsBusy || planner.IsBusy);
+
+            // With no server address that can be asked, each search fails at once.
+            search.SearchType = EnumSearchType.Route;
+            using (_api.Use("nowhere"))
+            {
+                search.Search("52", true);
+                planner.SearchStop("Paddington", true);
+                planner.SearchAddress("Portobello", true);
+            }
+            await done.Next();
+            Assert.False(search.IsBusy || planner.IsBusy);
+            Assert.Equal(("Unable to find any results.", "Unable to find any results."), (search.StatusMessage, planner.StatusMessage));
+
+            search.Search("52", true);
+            await done.Next();
+            Assert.Equal(2, search.SearchResultList.Count);
+        }
+
+        [Fact]
         public async Task FailedReloadsKeepWhatWasShown()
         {
             var (server, url) = await ApiFixture.StartApi();

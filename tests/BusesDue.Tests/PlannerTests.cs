@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using BusesDue.DataModel;
@@ -16,6 +17,8 @@ namespace BusesDue.Tests
         [Fact]
         public async Task PlannerAsksForEachMissingChoiceInTurn()
         {
+            // On a device with a decimal comma, the coordinates are still written with points.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var p = new AppParts();
             GeolocatorImplementation.DevicePosition = new Position(51.52495, -0.2142);
             var vm = new JourneyPlannerPageVm(p.Service, p.Storage, p.Analytics);

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using BusesDue.DataModel;
 using BusesDue.ViewModel;
 using Xunit;
 
@@ -18,6 +20,19 @@ namespace BusesDue.Tests
             Assert.Null(await loaded.Next());
             vm.StopTimer();
             return vm;
+        }
+
+        [Fact]
+        public void ARouteWhoseCurrentStopIsNotOnIt_HasNoCurrentStop()
+        {
+            var p = new AppParts();
+            var vm = new BusRoutePageVm(p.Storage, p.Analytics);
+            var stops = new List<BusStop> { new BusStop { NaptanId = "490010776W" }, new BusStop { NaptanId = "490014621W" } };
+
+            vm.LoadBusStops(new BusRoute("Route 7 towards Westbourne Park Station", stops, new BusStop { NaptanId = "490009001S" }));
+
+            Assert.Null(vm.CurrentBusStop);
+            Assert.Equal(new[] { "490010776W", "490014621W" }, vm.BusStopVmList.Select(s => s.NaptanId));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Android.StandIn;
 using Android.Widget;
@@ -98,11 +99,32 @@ namespace BusesDueDroid.Tests
             _app.Start();
 
             Assert.True(AppFixture.Recorded("toast: Location access needed."));
-            Assert.True(AppFixture.Recorded("toast: Could not find your location."));
+            // Looked for once: a refusal does not start a second search.
+            Assert.Single(Recorder.Lines, l => l.Contains("toast: Could not find your location."));
             Assert.Equal("Device location unknown", Host.Get(() => Host.OpenDialog.TitleText));
             Host.Button("positive");
             Assert.True(AppFixture.Recorded("intent: Intent { act=android.settings.LOCATION_SOURCE_SETTINGS"));
             Assert.Equal("Unable to locate your current location.", Text("text_status_message"));
+        }
+
+        [Fact]
+        public void NearbyStopsAndAddressSearch_WithADecimalComma_FindTheStopsThere()
+        {
+            var culture = Host.Get(() => CultureInfo.CurrentCulture);
+            Host.Run(() => CultureInfo.CurrentCulture = new CultureInfo("de-DE"));
+            try
+            {
+                StartAt(51.5171, -0.2102);
+                Assert.StartsWith("E | LADBROKE GROVE STATION", Rows("list_busstops")[0]);
+
+                Search("btn_search_address", "Paddington");
+                Host.Item("list_search_results", 0);
+                Assert.Contains("PADDINGTON STATION", Rows("list_busstops")[0]);
+            }
+            finally
+            {
+                Host.Run(() => CultureInfo.CurrentCulture = culture);
+            }
         }
 
         [Fact]
@@ -120,6 +142,22 @@ namespace BusesDueDroid.Tests
             Assert.IsType<BusRoutePageActivity>(Host.ResumedActivity);
             Assert.Equal("Route 52 towards Notting Hill Gate Station", Title());
             Assert.Equal(new[] { "A", "C", "E", "G" }, Rows("list_busstops").Select(r => r.Substring(0, 1)));
+        }
+
+        [Fact]
+        public void ARouteRunningOneWay_IsFound_AndShownOnItsStopsPage()
+        {
+            StartAt(51.5166, -0.1773);
+            Search("btn_search_route", "7");
+            Host.Tap("btn_search");
+            Assert.Equal(new[] { "Route 7 towards", "Route 7 towards Westbourne Park Station" }, Rows("list_search_results"));
+
+            Host.Tap("btn_toggle_search");
+            Host.Item("list_busstops", 0);
+            Host.Tab(2);
+            Assert.Equal(new[] { "23", "7" }, Rows("list_routes"));
+            Host.Item("list_routes", 1);
+            Assert.Equal("Westbourne Park Station", Text("OutboundButton"));
         }
 
         [Fact]

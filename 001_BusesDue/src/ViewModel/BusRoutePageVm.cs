@@ -119,14 +119,15 @@ namespace BusesDue.ViewModel
                 }
             }
 
+            // If no stop has matched, there is no current stop to move, mark or centre on.
+            if (CurrentBusStop == null) { return; }
+
             // Move the current bus stop to the end of the list so it is over the other stops.
             BusStopVmList.Remove(CurrentBusStop);
             // Remove and Add rely on Equals, which compares NaptanId. If no stop matched,
-            // CurrentBusStop is whatever was current before, or null, and is moved or added all
-            // the same.
+            // CurrentBusStop is whatever was current before, and is moved or added all the same.
             BusStopVmList.Add(CurrentBusStop);
 
-            // Throws if no stop has ever matched, because CurrentBusStop is still null.
             CurrentBusStop.ShowStick = true;
 
             // Called last so centring uses the stop just made current.

@@ -168,21 +168,17 @@ namespace BusesDue.ViewModel
                 return false;
             }
 
-            // Two stops are equal when their NaptanIds match; Code is not compared. A null
-            // NaptanId on the other stop throws here.
-            return otherInstance.NaptanId.Equals(NaptanId);
+            // Two stops are equal when their NaptanIds match; Code is not compared.
+            return string.Equals(otherInstance.NaptanId, NaptanId);
         }
 
         /// <summary>
-        /// Overrides object GetHashCode() to provide a hash cod based on our properties Code and NaptanId.
+        /// Overrides object GetHashCode() to provide a hash code based on NaptanId, which Equals compares.
         /// </summary>
         /// <returns>Hash code for this object.</returns>
         public override int GetHashCode()
         {
-            // The hash mixes Code as well as NaptanId, so two stops that are equal by NaptanId but
-            // differ in Code can give different hash codes.
             int hashCode = 323592378;
-            hashCode = hashCode * -1521134295 + Code.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(NaptanId);
             return hashCode;
         }

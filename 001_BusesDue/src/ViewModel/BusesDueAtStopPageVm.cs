@@ -221,9 +221,9 @@ namespace BusesDue.ViewModel
             // Check stop is on inbound route
             IsCurrentStopOnInboundRoute = inboundBusStop != null;
 
-            // The last stop in the list is the destination shown as "towards". Last() needs the
-            // list to be non-empty.
-            InboundBusRouteText = busRouteResponse.InboundBusStops.Last().Name;
+            // The last stop in the list is the destination shown as "towards"; a route that does not
+            // run in this direction has none.
+            InboundBusRouteText = busRouteResponse.InboundBusStops.LastOrDefault()?.Name;
 
             // inboundBusStop is null when the current stop is not on this direction, so nothing is
             // highlighted.
@@ -235,7 +235,7 @@ namespace BusesDue.ViewModel
             // Check stop is on outbound route
             IsCurrentStopOnOutboundRoute = outboundBusStop != null;
 
-            OutboundBusRouteText = busRouteResponse.OutboundBusStops.Last().Name;
+            OutboundBusRouteText = busRouteResponse.OutboundBusStops.LastOrDefault()?.Name;
 
             OutboundBusRoute = new BusRoute($"Route {SelectedBusRoute} towards {OutboundBusRouteText}", busRouteResponse.OutboundBusStops, outboundBusStop);
 

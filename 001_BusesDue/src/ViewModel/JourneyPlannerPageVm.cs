@@ -6,6 +6,7 @@ using CalraLor.Library.ViewModel;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -182,7 +183,7 @@ namespace BusesDue.ViewModel
         /// </summary>
         public void SetLocation()
         {
-            if (double.TryParse(MyLocation?.Split(',')[0], out double lat) && double.TryParse(MyLocation.Split(',')[1], out double lon))
+            if (double.TryParse(MyLocation?.Split(',')[0], CultureInfo.InvariantCulture, out double lat) && double.TryParse(MyLocation.Split(',')[1], CultureInfo.InvariantCulture, out double lon))
                 SetLocation("My location", lat, lon);
 
             SetIsBusy(false);
@@ -198,10 +199,10 @@ namespace BusesDue.ViewModel
             switch (SelectingPlaceDirection)
             {
                 case EnumDirection.From:
-                    From = new Place(string.Format("{0},{1}", lat, lon), addressName, "coord", lat, lon);
+                    From = new Place(string.Format(CultureInfo.InvariantCulture, "{0},{1}", lat, lon), addressName, "coord", lat, lon);
                     break;
                 case EnumDirection.To:
-                    To = new Place(string.Format("{0},{1}", lat, lon), addressName, "coord", lat, lon);
+                    To = new Place(string.Format(CultureInfo.InvariantCulture, "{0},{1}", lat, lon), addressName, "coord", lat, lon);
                     break;
             }
 
@@ -293,15 +294,17 @@ namespace BusesDue.ViewModel
             if (string.IsNullOrEmpty(searchText))
                 StopSearchResultList.Clear();
 
-            if (forceSearch || searchText.Length >= 3)
+            if (forceSearch || searchText?.Length >= 3)
             {
                 // While a search is in flight, the new text is not searched, but the busy flag and
-                // message are still set.
-                if (!IsBusy)
-                    SearchStopAsync(searchText);
-
+                // message are still set. They are set before the search starts, so a search that
+                // ends at once clears them.
+                var isSearching = IsBusy;
                 SetIsBusy(true);
                 StatusMessage = "Searching for stops...";
+
+                if (!isSearching)
+                    SearchStopAsync(searchText);
             }
         }
 
@@ -343,13 +346,14 @@ namespace BusesDue.ViewModel
             if (string.IsNullOrEmpty(searchText))
                 AddressSearchResultList.Clear();
 
-            if (forceSearch || searchText.Length >= 3)
+            if (forceSearch || searchText?.Length >= 3)
             {
-                if (!IsBusy)
-                    SearchAddressAsync(searchText);
-
+                var isSearching = IsBusy;
                 SetIsBusy(true);
                 StatusMessage = "Searching for stops...";
+
+                if (!isSearching)
+                    SearchAddressAsync(searchText);
             }
         }
 

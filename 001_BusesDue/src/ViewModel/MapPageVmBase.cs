@@ -6,6 +6,7 @@ using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace BusesDue.ViewModel
@@ -125,8 +126,9 @@ namespace BusesDue.ViewModel
                 return null;
             }
 
-            // For example, latitude 51.5 and longitude -0.12 are stored as "51.5,-0.12".
-            MyLocation = string.Format("{0},{1}", currentPosition.Latitude, currentPosition.Longitude);
+            // For example, latitude 51.5 and longitude -0.12 are stored as "51.5,-0.12", whatever
+            // the device's culture.
+            MyLocation = string.Format(CultureInfo.InvariantCulture, "{0},{1}", currentPosition.Latitude, currentPosition.Longitude);
             _storageHelper.SaveSetting("MyLastLatLon", MyLocation);
 
             return currentPosition;

@@ -6,6 +6,7 @@ using CalraLor.Library.ServiceAgents.DataSources.Responses;
 using CalraLor.Library.ViewModel;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 
 namespace BusesDue.ViewModel
@@ -90,13 +91,12 @@ namespace BusesDue.ViewModel
 
         /// <summary>
         /// Expects "lat,lon" as produced by an address search result, e.g. "54.4209,-004.7284"
-        /// gives 54.4209 and -4.7284. Parsing uses the current culture, so a culture with a comma
-        /// decimal separator would split the value wrongly; text without a comma throws.
+        /// gives 54.4209 and -4.7284, whatever the device's culture; text without a comma throws.
         /// </summary>
         public void LoadBusStopsNearAddress(string latLon)
         {
-            double lat = double.Parse(latLon.Split(',')[0]);
-            double lon = double.Parse(latLon.Split(',')[1]);
+            double lat = double.Parse(latLon.Split(',')[0], CultureInfo.InvariantCulture);
+            double lon = double.Parse(latLon.Split(',')[1], CultureInfo.InvariantCulture);
 
             OnLoadMoreBusStops?.Invoke(lat, lon);
         }
@@ -141,8 +141,7 @@ namespace BusesDue.ViewModel
 
         /// <summary>
         /// An empty search text clears the results but does not return; when forceSearch is true,
-        /// an empty string still reaches the search. A null text with forceSearch false throws on
-        /// Length.
+        /// an empty string still reaches the search. A null text is searched only when forced.
         /// </summary>
         public void Search(string searchText, bool forceSearch)
         {
@@ -152,15 +151,17 @@ namespace BusesDue.ViewModel
             // A bus stop code needs 5 characters before searching; address and route need 3.
             // forceSearch bypasses both minimums.
             var minimumSearchLength = SearchType == EnumSearchType.Address ? 3 : SearchType == EnumSearchType.BusStopCode ? 5 : 3;
-            if (forceSearch || searchText.Length >= minimumSearchLength)
+            if (forceSearch || searchText?.Length >= minimumSearchLength)
             {
                 // Only one search runs at a time: while busy, new text is ignored, but the busy
-                // flag and the status message are still set again.
-                if (!IsBusy)
-                    SearchAsync(searchText, SearchType);
-
+                // flag and the status message are still set again. They are set before the search
+                // starts, so a search that ends at once clears them.
+                var isSearching = IsBusy;
                 this.SetIsBusy(true);
                 StatusMessage = $"Searching by {SearchTypeDescription(SearchType)}...";
+
+                if (!isSearching)
+                    SearchAsync(searchText, SearchType);
             }
         }
 
@@ -191,13 +192,13 @@ namespace BusesDue.ViewModel
                     if (response2.Result == EnumResponseResult.Success)
                     {
                         // A route yields two results, inbound then outbound, each titled by the
-                        // last stop in its list. An empty stop list throws from Last().
-                        var endPoint = response2.InboundBusStops.Last().Name;
+                        // last stop in its list; an empty stop list gives no end point.
+                        var endPoint = response2.InboundBusStops.LastOrDefault()?.Name;
                         var text = $"Route {response2.BusRoute} towards {endPoint}";
                         var busRoute = new BusRoute(text, response2.InboundBusStops, null);
                         SearchResultList.Add(new SearchResult(text, busRoute, 0, 0));
 
-                        endPoint = response2.OutboundBusStops.Last().Name;
+                        endPoint = response2.OutboundBusStops.LastOrDefault()?.Name;
                         text = $"Route {response2.BusRoute} towards {endPoint}";
                         busRoute = new BusRoute(text, response2.OutboundBusStops, null);
                         SearchResultList.Add(new SearchResult(text, busRoute, 0, 0));

@@ -75,11 +75,15 @@ namespace BusesDue.Droid.Adapters
                 viewHolder2.txtTowards.Visibility = ViewStates.Gone;
             }
 
-            // An empty letter leaves the recycled view's previous text, so a stop can show another
-            // stop's letter.
+            // An empty letter clears the recycled view's previous text, so a stop never shows
+            // another stop's letter.
             if (!string.IsNullOrEmpty(item.Letter))
             {
                 viewHolder2.txtStopLetter.Text = item.Letter;
+            }
+            else
+            {
+                viewHolder2.txtStopLetter.Text = string.Empty;
             }
 
             if (_selectableItemBackground)

@@ -40,7 +40,17 @@ namespace BusesDue.Droid.Adapters
             var layout = Resource.Layout.FavouritesRecyclerViewRow;
 
             var view = LayoutInflater.From(parent.Context).Inflate(layout, parent, false);
-            return AddItemClick(new FavouritesRecyclerViewAdapterViewHolder(view));
+            var holder = new FavouritesRecyclerViewAdapterViewHolder(view);
+
+            // One handler each per holder acts on the stop bound to it at the time, so a recycled
+            // row renames and moves only its own stop. The name handler writes straight into the
+            // view model, so edits land on the stop's CustomName as they are typed. Both arrows
+            // pass the stop rather than the position, so listeners find the stop themselves.
+            holder.etBusStopName.TextChanged += (sender, e) => ((BusStopVm)_items[holder.AdapterPosition]).CustomName = e.Text.ToString();
+            holder.ivMoveUp.Click += (sender, e) => OnMoveItemUp?.Invoke((BusStopVm)_items[holder.AdapterPosition]);
+            holder.ivMoveDown.Click += (sender, e) => OnMoveItemDown?.Invoke((BusStopVm)_items[holder.AdapterPosition]);
+
+            return AddItemClick(holder);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
@@ -59,17 +69,6 @@ namespace BusesDue.Droid.Adapters
                 vh.txtBusStopName.Visibility = ViewStates.Gone;
 
                 vh.etBusStopName.Text = item.CustomName;
-                // The handler writes straight into the view model, so edits land on
-                // item.CustomName as they are typed.
-                vh.etBusStopName.TextChanged += (sender, e) =>
-                {
-                    item.CustomName = e.Text.ToString();
-                };
-
-                // Both arrows pass the bound item rather than the position, so listeners find the
-                // stop themselves.
-                vh.ivMoveUp.Click += (sender, e) => OnMoveItemUp?.Invoke(item);
-                vh.ivMoveDown.Click += (sender, e) => OnMoveItemDown?.Invoke(item);
             }
             else
             {

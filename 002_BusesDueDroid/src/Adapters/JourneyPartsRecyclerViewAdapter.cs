@@ -59,13 +59,17 @@ namespace BusesDue.Droid.Adapters
                 var item = _items[position];
                 var vh = viewHolder as JourneyPartsRecyclerViewAdapterViewHolder;
 
-                // A null id leaves the image view with whatever icon it last held, because
-                // recycled rows are not cleared.
+                // A null id clears the image view, so a recycled row does not keep the icon it last
+                // held.
                 var id = MotIdToImagePathConverter.Convert(_dataSourceProvider, item.MOTType);
                 if (id != null)
                 {
                     var icon = ContextCompat.GetDrawable(_context, id.Value);
                     vh.ModeOfTransportImage.SetImageDrawable(icon);
+                }
+                else
+                {
+                    vh.ModeOfTransportImage.SetImageDrawable(null);
                 }
 
                 vh.FromTimeText.Text = item.From.Time;

@@ -24,10 +24,8 @@ namespace BusesDue.Droid.Common
         /// <param name="button"></param>
         public static void Hide(this Button button)
         {
-            button.Animate().Alpha(0.0f).SetDuration(200).Start();
-            // Invisible keeps the layout space, and the view becomes hidden straight away, so the
-            // fade-out is not seen.
-            button.Visibility = Android.Views.ViewStates.Invisible;
+            // Invisible keeps the layout space; the view becomes hidden once the fade-out has run.
+            button.Animate().Alpha(0.0f).SetDuration(200).WithEndAction(new Java.Lang.Runnable(() => button.Visibility = Android.Views.ViewStates.Invisible)).Start();
         }
     }
 }

@@ -99,9 +99,9 @@ namespace BusesDue.Droid.Dialogs
                 _licenseService.PurchaseInAppPurchase("NoAds".ToLower(), Callback);
             }
 
-            // This runs after every branch, including a successful save, so each accept logs
-            // "AdSettingsSet" as false in addition to any true event above.
-            _analyticsService.SendEvent(nameof(AdvertSettingsOptions), "AdSettingsSet", false.ToString(), 0L);
+            // Logged as false only when no setting was saved above.
+            if (!_seeRelevantRadioButton.Checked && !_seeNonRelevantRadioButton.Checked)
+                _analyticsService.SendEvent(nameof(AdvertSettingsOptions), "AdSettingsSet", false.ToString(), 0L);
         }
 
         /// <summary>

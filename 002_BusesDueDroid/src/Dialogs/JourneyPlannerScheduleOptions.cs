@@ -22,11 +22,19 @@ namespace BusesDue.Droid.Dialogs
     public class JourneyPlannerScheduleOptions : DialogFragment, IDialogInterfaceOnClickListener, IOnTimeSetListener, IDialogInterfaceOnCancelListener
     {
         readonly JourneyPlannerPageVm _vm = ViewModelLocator.JourneyPlannerPageVm;
-        private readonly Button _scheduleOptionsButton;
+        private Button _scheduleOptionsButton;
 
         private Button _leavingNowButton;
         private Button _departingButton;
         private Button _arrivingButton;
+
+        /// <summary>
+        /// For the system, which re-creates the dialog with no arguments when the activity is
+        /// recreated; the dialog then finds the planner's button itself.
+        /// </summary>
+        public JourneyPlannerScheduleOptions()
+        {
+        }
 
         /// <summary>
         /// The caller's button is held so its label can show the chosen time.
@@ -39,6 +47,8 @@ namespace BusesDue.Droid.Dialogs
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             base.OnCreateDialog(savedInstanceState);
+
+            _scheduleOptionsButton ??= Activity.FindViewById<Button>(Resource.Id.scheduleOptionsButton);
 
             var inflatedView = Activity.LayoutInflater.Inflate(Resource.Layout.journeyplanner_scheduleoptions, null);
 

@@ -122,7 +122,7 @@ namespace BusesDue.Droid.Fragments
             }
 
             if (!string.IsNullOrEmpty(_vm.From.Description) && !string.IsNullOrEmpty(_vm.To.Description))
-                Task.Delay(200).ContinueWith(t => Activity.RunOnUiThread(() => _btnPlanJourney.Show()));
+                Task.Delay(200).ContinueWith(t => Activity?.RunOnUiThread(() => _btnPlanJourney.Show()));
             else
                 _btnPlanJourney.Hide();
         }
@@ -244,7 +244,9 @@ namespace BusesDue.Droid.Fragments
                 // bounds.
                 int margin = (int)(48 * Context.Resources.DisplayMetrics.Density);
 
-                Activity.RunOnUiThread(() =>
+                // Posted to the map's view, so the camera moves once the map has been laid out: bounds
+                // with padding need the map's size.
+                _journeyMapFragment.View.Post(() =>
                 {
                     // With one point the bounds have no size, so the camera is zoomed to level 16
                     // around it. With two points the bounds are applied again after the zoom so

@@ -26,8 +26,10 @@ namespace BusesDue.Droid.Fragments
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
             // Throws if the preference XML has no "GDPRSettings" key, since the result is used
-            // without a null check.
+            // without a null check. The preferences outlive the view, so a view made again first
+            // takes off the handler that the last one attached.
             Preference GDPRSettingsPref = FindPreference("GDPRSettings");
+            GDPRSettingsPref.PreferenceClick -= GDPRSettingsPref_PreferenceClick;
             GDPRSettingsPref.PreferenceClick += GDPRSettingsPref_PreferenceClick;
 
             return view;

@@ -100,12 +100,12 @@ namespace BusesDue.Droid.Fragments
                 {
                     var adapter = new DisruptionsListViewAdapter(Activity, disruptions);
                     _disruptionsListView.Adapter = adapter;
-                    // The old adapter is kept when the list turns empty; only the status text is
-                    // shown over it.
                     _statusText.Visibility = ViewStates.Gone;
                 }
                 else
                 {
+                    // The old disruptions are cleared when the list turns empty.
+                    _disruptionsListView.Adapter = null;
                     _statusText.Visibility = ViewStates.Visible;
                 }
 

@@ -57,9 +57,9 @@ namespace BusesDue.Droid.Fragments
             // loads.
             progressBar.Visibility = ViewStates.Gone;
 
-            // Uses the activity's fragment manager, so the tab fragments are owned by the activity
-            // rather than by this fragment.
-            _adapter = new TabsAdapter(Activity, Activity.SupportFragmentManager);
+            // Uses this fragment's child fragment manager, so the tab fragments are owned by this
+            // fragment and go with its view.
+            _adapter = new TabsAdapter(Activity, ChildFragmentManager);
 
             _pager = inflatedView.FindViewById<ViewPager>(Resource.Id.pager);
             var tabLayout = inflatedView.FindViewById<TabLayout>(Resource.Id.sliding_tabs);

@@ -100,9 +100,14 @@ namespace BusesDue.Droid.Fragments
         private void _swipeContainer_Refresh(object sender, System.EventArgs e)
         {
             //Ensure there's an internet connection
-            Activity.CheckInternetIsConnected();
-
-            _vm.LoadLineStatusesNow();
+            // When offline no request is made and the retry button is shown instead.
+            if (Activity.CheckInternetIsConnected())
+                _vm.LoadLineStatusesNow();
+            else
+            {
+                _swipeRefreshLayout.Refreshing = false;
+                _reloadButton.Visibility = ViewStates.Visible;
+            }
         }
 
         private void _vm_OnLineStatusesNowComplete(string errorMessage = null)

@@ -101,7 +101,13 @@ namespace BusesDue.Droid.Fragments
         {
             var isConnected = Activity.CheckInternetIsConnected();
 
-            _vm.LoadLineStatusesWeekend();
+            if (isConnected)
+                _vm.LoadLineStatusesWeekend();
+            else
+            {
+                _swipeRefreshLayout.Refreshing = false;
+                _reloadButton.Visibility = ViewStates.Visible;
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using BusesDue.DataModel;
 using BusesDue.ServiceAgents.DataSources.Responses;
@@ -86,9 +87,9 @@ namespace BusesDue.ServiceAgents.DataSources
 
         public Task<BusStopsResponse> GetNearestBusStops(double latitude, double longitude, int numberOfStopsPerMap)
         {
-            // Coordinates are formatted with the current culture, so a culture using a decimal
-            // comma would send "51,5" instead of "51.5".
-            return GetAsync<BusStopsResponse>($"{BaseUrl}/api/tfl/GetNearestBusStops?latitude={latitude}&longitude={longitude}&numberOfStopsPerMap={numberOfStopsPerMap}");
+            // Coordinates are formatted with the invariant culture, so a culture using a decimal
+            // comma still sends "51.5" and not "51,5".
+            return GetAsync<BusStopsResponse>(string.Create(CultureInfo.InvariantCulture, $"{BaseUrl}/api/tfl/GetNearestBusStops?latitude={latitude}&longitude={longitude}&numberOfStopsPerMap={numberOfStopsPerMap}"));
         }
 
         public Task<SearchResultResponse> SearchAddress(string searchText)
