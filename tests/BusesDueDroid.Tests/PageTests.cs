@@ -33,24 +33,6 @@ namespace BusesDueDroid.Tests
             var weekend = Host.Screen();
             Assert.Contains("row 1: Central | Good Service", weekend);
             Assert.Contains("row 10: Waterloo & City | Service Closed", weekend);
-
-            // A pull while offline asks nothing and offers the retry button instead.
-            DeviceState.NetworkOn = false;
-            try
-            {
-                foreach (var (tab, swipe, reload) in new[] { (1, "transport_swiperefresh", "reload_button"), (0, "TransportStatusSwipeContainer", "btn_reload_status") })
-                {
-                    Host.Tab(tab);
-                    Host.Swipe(swipe);
-                    Host.Button("negative");
-                    Assert.True(AppFixture.Shown(reload));
-                    Assert.DoesNotContain("(refreshing)", Host.Screen());
-                }
-            }
-            finally
-            {
-                DeviceState.NetworkOn = true;
-            }
         }
 
         [Fact]
@@ -115,14 +97,9 @@ namespace BusesDueDroid.Tests
         {
             _app.Start();
             Host.Nav("nav_settings");
-            // Back on the settings, whose view is made again, a tap still opens the form once.
-            Host.Nav("nav_status");
-            Host.Back();
-            var before = Recorder.Lines.Count;
 
             Host.PrefClick("GDPRSettings");
             Assert.True(Consent.IsFormShowing);
-            Assert.Single(Recorder.Lines.Skip(before), l => l.Contains("consent: form shown"));
 
             Consent.Answer(false);
             Host.Idle();

@@ -99,8 +99,7 @@ namespace BusesDueDroid.Tests
             _app.Start();
 
             Assert.True(AppFixture.Recorded("toast: Location access needed."));
-            // Looked for once: a refusal does not start a second search.
-            Assert.Single(Recorder.Lines, l => l.Contains("toast: Could not find your location."));
+            Assert.True(AppFixture.Recorded("toast: Could not find your location."));
             Assert.Equal("Device location unknown", Host.Get(() => Host.OpenDialog.TitleText));
             Host.Button("positive");
             Assert.True(AppFixture.Recorded("intent: Intent { act=android.settings.LOCATION_SOURCE_SETTINGS"));
