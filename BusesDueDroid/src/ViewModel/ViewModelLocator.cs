@@ -1,63 +1,44 @@
+using CommonServiceLocator;
+using BusesDue.ServiceAgents;
 using CalraLor.Library.ServiceAgents;
 using CalraLor.Library.Common;
-
-using BusesDue.DataModel;
-using BusesDue.ServiceAgents;
 using BusesDue.ServiceAgents.DataSources;
-using BusesDue.Droid.ServiceAgents;
 using BusesDue.ViewModel;
+using BusesDue.Droid.ServiceAgents;
 
 namespace BusesDue.Droid.ViewModel
 {
-	/// <summary>
-	/// Base for wrapping a managed value in a Java object, so the value can be passed where Android
-	/// expects a Java.Lang.Object.
-	/// </summary>
-	public abstract class JavaObjectWrapper<T> : Java.Lang.Object, IJavaObjectWrapper<T>
+	public class ViewModelLocator
 	{
-		protected JavaObjectWrapper(T item)
+		/// <summary>
+		/// The static constructor runs Bootstrap.Initialize before any member below resolves from
+		/// ServiceLocator.
+		/// </summary>
+		static ViewModelLocator()
 		{
-			Item = item;
-		}
-
-		public T Item { get; }
-	}
-
-	public class LineStatusJO : JavaObjectWrapper<LineStatus>
-	{
-		private StatusesJO _statusesJO;
-
-		public LineStatusJO(LineStatus item) : base(item)
-		{
+			Bootstrap.Initialize();
 		}
 
 		/// <summary>
-		/// The wrapper is created lazily and cached. Null Statuses gives null and caches nothing,
-		/// so a later non-null list still gets wrapped.
+		/// Every property here resolves through the service locator on each access and caches
+		/// nothing. Whether the caller gets a shared or a new instance depends on how each type was
+		/// registered.
 		/// </summary>
-		public StatusesJO StatusesJO
-		{
-			get
-			{
-				if (Item.Statuses == null)
-				{
-					return null;
-				}
+		public static IAnalyticsService _analyticsService => ServiceLocator.Current.GetInstance<IAnalyticsService>();
+		public static ILicenseService _licenseService => ServiceLocator.Current.GetInstance<ILicenseService>();
+		public static IAlertService _alertService => ServiceLocator.Current.GetInstance<IAlertService>();
+		public static IStorageHelper _storageService => ServiceLocator.Current.GetInstance<IStorageHelper>();
+		public static IBusesDueServiceDataSource _tflDataSource => ServiceLocator.Current.GetInstance<IBusesDueServiceDataSource>();
+		public static BusesDueService _busesDueService => ServiceLocator.Current.GetInstance<BusesDueService>();
+		public static BusesDueAtStopPageVm BusesDueAtStopPageVm => ServiceLocator.Current.GetInstance<BusesDueAtStopPageVm>();
+		public static PremiumPageVm PremiumPageVm => ServiceLocator.Current.GetInstance<PremiumPageVm>();
+		public static BusRoutePageVm BusRoutePageVm => ServiceLocator.Current.GetInstance<BusRoutePageVm>();
+		public static BusStopsPageVm BusStopsPageVm => ServiceLocator.Current.GetInstance<BusStopsPageVm>();
+		public static FavouritesPageVm FavouritesPageVm => ServiceLocator.Current.GetInstance<FavouritesPageVm>();
+		public static JourneyPlannerPageVm JourneyPlannerPageVm => ServiceLocator.Current.GetInstance<JourneyPlannerPageVm>();
+		public static JourneyPlannerRouteDetailsPageVm JourneyPlannerRouteDetailsPageVm => ServiceLocator.Current.GetInstance<JourneyPlannerRouteDetailsPageVm>();
+		public static JourneyPlannerRoutesPageVm JourneyPlannerRoutesPageVm => ServiceLocator.Current.GetInstance<JourneyPlannerRoutesPageVm>();
+		public static TransportStatusPageVm TransportStatusPageVm => ServiceLocator.Current.GetInstance<TransportStatusPageVm>();
 
-				if (_statusesJO == null)
-				{
-					_statusesJO = new StatusesJO(Item.Statuses);
-				}
-
-				return _statusesJO;
-			}
-		}
-	}
-
-	public class StatusesJO : JavaObjectWrapper<System.Collections.Generic.List<Status>>
-	{
-		public StatusesJO(System.Collections.Generic.List<Status> item) : base(item)
-		{
-		}
 	}
 }
