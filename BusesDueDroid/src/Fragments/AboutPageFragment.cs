@@ -51,8 +51,8 @@ namespace BusesDue.Droid.Fragments
 					return;
 				}
 
-				var tabList = new DebugDialog { Cancelable = false };
-				tabList.Show(Activity.SupportFragmentManager, "AdvertSettingsOptions");
+				var debugDialog = new DebugDialog { Cancelable = false };
+				debugDialog.Show(Activity.SupportFragmentManager, "AdvertSettingsOptions");
 				return;
 			};
 

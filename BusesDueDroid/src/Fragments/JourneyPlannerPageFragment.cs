@@ -298,17 +298,17 @@ namespace BusesDue.Droid.Fragments
 
         private void _btnScheduleOptions_Click(object sender, System.EventArgs e)
         {
-            var drawer = new JourneyPlannerScheduleOptions(_scheduleOptionsButton);
-            drawer.Show(FragmentManager, nameof(JourneyPlannerScheduleOptions));
+            var dialog = new JourneyPlannerScheduleOptions(_scheduleOptionsButton);
+            dialog.Show(FragmentManager, nameof(JourneyPlannerScheduleOptions));
         }
 
         private void _btnTravelOptions_Click(object sender, System.EventArgs e)
         {
-            var drawer = new JourneyPlannerTravelOptions
+            var dialog = new JourneyPlannerTravelOptions
             {
                 Cancelable = false
             };
-            drawer.Show(FragmentManager, nameof(JourneyPlannerTravelOptions));
+            dialog.Show(FragmentManager, nameof(JourneyPlannerTravelOptions));
         }
 
         private async void _btnPlanJourney_Click(object sender, System.EventArgs e)
