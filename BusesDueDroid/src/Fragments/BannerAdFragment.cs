@@ -62,14 +62,14 @@ namespace BusesDue.Droid.Fragments
 				var config = new RequestConfiguration.Builder();
 				MobileAds.RequestConfiguration = config.Build();
 
-				AdRequest.Builder _bannerAdRequest = new AdRequest.Builder();
+				AdRequest.Builder adRequestBuilder = new AdRequest.Builder();
 
 				foreach (var keyword in AdKeywords.Keywords)
 				{
-					_bannerAdRequest.AddKeyword(keyword);
+					adRequestBuilder.AddKeyword(keyword);
 				}
 
-				var req = _bannerAdRequest.Build();
+				var req = adRequestBuilder.Build();
 
 				_bannerAd.LoadAd(req);
 			}

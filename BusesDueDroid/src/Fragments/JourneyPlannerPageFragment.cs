@@ -225,10 +225,10 @@ namespace BusesDue.Droid.Fragments
                 PolylineOptions polylineOptions = new PolylineOptions();
                 polylineOptions.Geodesic(true);
 
-                List<PatternItem> poly = new List<PatternItem>();
-                poly.Add(new Dot());
-                poly.Add(new Gap(20));
-                polylineOptions.InvokePattern(poly);
+                List<PatternItem> pattern = new List<PatternItem>();
+                pattern.Add(new Dot());
+                pattern.Add(new Gap(20));
+                polylineOptions.InvokePattern(pattern);
                 polylineOptions.InvokeJointType(JointType.Round);
                 polylineOptions.InvokeStartCap(new RoundCap());
                 polylineOptions.InvokeEndCap(new RoundCap());

@@ -148,9 +148,9 @@ namespace BusesDue.Droid.Fragments
                 {
                     // Only the first entry's line statuses are shown; the adapter is left as it
                     // was when the list is empty.
-                    var statusKeys = statuses[0].Value.Select(ls => new ViewModel.LineStatusJO(ls)).ToList();
+                    var lineStatuses = statuses[0].Value.Select(ls => new ViewModel.LineStatusJO(ls)).ToList();
 
-                    var adapter = new TransportStatusExpandableListAdapter(Activity, statusKeys);
+                    var adapter = new TransportStatusExpandableListAdapter(Activity, lineStatuses);
                     _statusesExpandableList.SetAdapter(adapter);
                 }
 
