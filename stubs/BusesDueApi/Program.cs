@@ -1,5 +1,5 @@
 // Replacement of the maker's web API (the server TflDataSource calls): serves every /api/tfl/<Route> with
-// 001's own response classes as JSON, computed from data.json by TflData.
+// the core's own response classes as JSON, computed from data.json by TflData.
 using BusesDue.ServiceAgents.DataSources.Responses;
 using CalraLor.Library.ServiceAgents.DataSources.Responses;
 

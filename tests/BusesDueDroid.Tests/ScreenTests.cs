@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BusesDueDroid.Tests
 {
-    /// <summary>The screens of issue 4, driven as a user would: nearby stops and search, the stop and route pages,
+    /// <summary>The app's screens, driven as a user would: nearby stops and search, the stop and route pages,
     /// favourites, the journey planner's selector, journeys and details, and the premium page.</summary>
     [Collection("app")]
     public class ScreenTests : IDisposable
