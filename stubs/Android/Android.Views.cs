@@ -188,8 +188,7 @@ namespace Android.Views
 
 		static string Attr(XElement e, string name)
 		{
-			var a = e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && x.Name.Namespace == AppRes.AndroidNs);
-			return a?.Value;
+			return e.Attributes().FirstOrDefault(x => x.Name.LocalName == name && x.Name.Namespace == AppRes.AndroidNs)?.Value;
 		}
 
 		static int RefId(string value, string kind)

@@ -90,8 +90,7 @@ namespace Google.Android.Material.Navigation
 		// The user picked the item: the listeners run, and the item becomes the checked one.
 		internal void Select(IMenuItem item)
 		{
-			var e = new NavigationItemSelectedEventArgs(item);
-			NavigationItemSelected?.Invoke(this, e);
+			NavigationItemSelected?.Invoke(this, new NavigationItemSelectedEventArgs(item));
 			if (NavigationItemSelected != null)
 				SetCheckedItem(item.ItemId);
 		}

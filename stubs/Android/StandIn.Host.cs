@@ -325,9 +325,8 @@ namespace Android.StandIn
 
 		static AndroidX.Preference.Preference FindPref(string key)
 		{
-			var p = Shown(Front().ContentRoot).OfType<AndroidX.Preference.PreferenceFragmentCompat.PreferenceRow>().Select(r => r.Preference).FirstOrDefault(x => x.Key == key)
+			return Shown(Front().ContentRoot).OfType<AndroidX.Preference.PreferenceFragmentCompat.PreferenceRow>().Select(r => r.Preference).FirstOrDefault(x => x.Key == key)
 				?? throw new HostException("no preference " + key + " is shown");
-			return p;
 		}
 
 		static IEnumerable<View> All(View view) => new[] { view }.Concat(view is ViewGroup g ? g.Children.ToList().SelectMany(All) : Enumerable.Empty<View>());
