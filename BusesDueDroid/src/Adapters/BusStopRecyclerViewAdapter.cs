@@ -60,30 +60,30 @@ namespace BusesDue.Droid.Adapters
         {
             var item = _items[position];
 
-            var viewHolder2 = viewHolder as BusStopRecyclerViewAdapterViewHolder;
+            var holder = viewHolder as BusStopRecyclerViewAdapterViewHolder;
 
-            viewHolder2.txtBusStopName.Text = item.Name;
-            viewHolder2.txtBusesCalling.Text = item.BusesCalling;
+            holder.txtBusStopName.Text = item.Name;
+            holder.txtBusesCalling.Text = item.BusesCalling;
 
             if (!string.IsNullOrEmpty(item.Towards))
             {
-                viewHolder2.txtTowards.Text = string.Format(_context.Resources.GetString(Resource.String.TowardsFormatted), item.Towards);
-                viewHolder2.txtTowards.Visibility = ViewStates.Visible;
+                holder.txtTowards.Text = string.Format(_context.Resources.GetString(Resource.String.TowardsFormatted), item.Towards);
+                holder.txtTowards.Visibility = ViewStates.Visible;
             }
             else
             {
-                viewHolder2.txtTowards.Visibility = ViewStates.Gone;
+                holder.txtTowards.Visibility = ViewStates.Gone;
             }
 
             // An empty letter clears the recycled view's previous text, so a stop never shows
             // another stop's letter.
             if (!string.IsNullOrEmpty(item.Letter))
             {
-                viewHolder2.txtStopLetter.Text = item.Letter;
+                holder.txtStopLetter.Text = item.Letter;
             }
             else
             {
-                viewHolder2.txtStopLetter.Text = string.Empty;
+                holder.txtStopLetter.Text = string.Empty;
             }
 
             if (_selectableItemBackground)
@@ -91,7 +91,7 @@ namespace BusesDue.Droid.Adapters
                 TypedValue typedValue = new TypedValue();
                 // Resolves the theme's ripple drawable so rows show touch feedback.
                 _context.Theme.ResolveAttribute(Android.Resource.Attribute.SelectableItemBackground, typedValue, true);
-                viewHolder2.ParentView.SetBackgroundResource(typedValue.ResourceId);
+                holder.ParentView.SetBackgroundResource(typedValue.ResourceId);
             }
         }
 
