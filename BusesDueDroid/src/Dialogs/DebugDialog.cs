@@ -34,13 +34,13 @@ namespace BusesDue.Droid.Dialogs
             _seeRelevantRadioButton = inflatedView.FindViewById<RadioButton>(Resource.Id.see_relevant_ads);
             _removeAdsRadioButton = inflatedView.FindViewById<RadioButton>(Resource.Id.remove_ads);
             
-            var prefManager = PreferenceManager.GetDefaultSharedPreferences(Activity);
+            var preferences = PreferenceManager.GetDefaultSharedPreferences(Activity);
             // This is read from default shared preferences under the IAB TCF consent key. If it is
             // absent, an empty string is shown.
-            var iabTcfAtt = prefManager.GetString("IABTCF_PurposeConsents", "");
+            var purposeConsents = preferences.GetString("IABTCF_PurposeConsents", "");
 
             var textStr = inflatedView.FindViewById<TextView>(Resource.Id.txtStr);
-            textStr.Text = "Advert settings (" + iabTcfAtt + ")";
+            textStr.Text = "Advert settings (" + purposeConsents + ")";
 
             var builder = new AlertDialog.Builder(Activity)
                 .SetTitle("Debug settings")
