@@ -1,5 +1,6 @@
 using AndroidX.AppCompat.App;
 using Android.OS;
+using BusesDue.Common;
 using BusesDue.Droid.ViewModel;
 
 namespace BusesDue.Droid
@@ -14,15 +15,15 @@ namespace BusesDue.Droid
             var themeSelected = ViewModelLocator._storageService.LoadSetting<string>("AppThemeSelected");
             switch (themeSelected)
             {
-                case "Light":
+                case AppThemeSelectedSetting.Light:
                     SetTheme(Resource.Style.AppTheme_Light);
                     break;
-                case "Dark":
+                case AppThemeSelectedSetting.Dark:
                     SetTheme(Resource.Style.AppTheme_Dark);
                     break;
                 // Any unknown or missing value is treated as "Automatic".
                 default:
-                case "Automatic":
+                case AppThemeSelectedSetting.Automatic:
                         // Follows the system night mode; undefined or not-night both fall back to
                         // the light theme.
                         switch (Resources.Configuration.UiMode & Android.Content.Res.UiMode.NightMask)
