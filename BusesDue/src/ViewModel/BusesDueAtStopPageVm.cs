@@ -692,10 +692,10 @@ namespace BusesDue.ViewModel
         /// <summary>
         /// This is saved at once but only affects rows built on the next load or refresh.
         /// </summary>
-        public void SetBusArrivalDisplayType(string countdown)
+        public void SetBusArrivalDisplayType(string displayType)
         {
-            _storageHelper.SaveSetting("BusArrivalDisplayType", countdown);
-            BusArrivalDisplayType = countdown;
+            _storageHelper.SaveSetting("BusArrivalDisplayType", displayType);
+            BusArrivalDisplayType = displayType;
         }
 
         public void ToggleBusArrivalFilter(BusArrivalVm selectedBus)

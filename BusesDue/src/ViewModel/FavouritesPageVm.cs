@@ -54,13 +54,13 @@ namespace BusesDue.ViewModel
             {
                 foreach (BusStop bs in _busStops)
                 {
-                    BusStopVm i = FavouritesList.FirstOrDefault(x => x.Code == bs.Code);
+                    BusStopVm busStopVm = FavouritesList.FirstOrDefault(x => x.Code == bs.Code);
 
-                    if (i != null)
+                    if (busStopVm != null)
                     {
                         // A blank name is stored as null, so a later load falls back to the stop
                         // name.
-                        bs.CustomName = !string.IsNullOrWhiteSpace(i.CustomName) ? i.CustomName : null;
+                        bs.CustomName = !string.IsNullOrWhiteSpace(busStopVm.CustomName) ? busStopVm.CustomName : null;
                     }
                 }
                 

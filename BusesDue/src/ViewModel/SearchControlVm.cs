@@ -178,39 +178,39 @@ namespace BusesDue.ViewModel
             switch (searchType)
             {
                 case EnumSearchType.Address:
-                    var response1 = await _busesDueService.SearchAddressAsync(searchText);
-                    if (response1.Result == EnumResponseResult.Success)
+                    var addressResponse = await _busesDueService.SearchAddressAsync(searchText);
+                    if (addressResponse.Result == EnumResponseResult.Success)
                     {
-                        foreach (var searchResult in response1.SearchResults)
+                        foreach (var searchResult in addressResponse.SearchResults)
                             SearchResultList.Add(searchResult);
 
                         StatusMessage = "Select an address to see nearby bus stops.";
                     }
                     break;
                 case EnumSearchType.Route:
-                    var response2 = await _busesDueService.SearchBusRouteAsync(searchText);
-                    if (response2.Result == EnumResponseResult.Success)
+                    var routeResponse = await _busesDueService.SearchBusRouteAsync(searchText);
+                    if (routeResponse.Result == EnumResponseResult.Success)
                     {
                         // A route yields two results, inbound then outbound, each titled by the
                         // last stop in its list; an empty stop list gives no end point.
-                        var endPoint = response2.InboundBusStops.LastOrDefault()?.Name;
-                        var text = $"Route {response2.BusRoute} towards {endPoint}";
-                        var busRoute = new BusRoute(text, response2.InboundBusStops, null);
+                        var endPoint = routeResponse.InboundBusStops.LastOrDefault()?.Name;
+                        var text = $"Route {routeResponse.BusRoute} towards {endPoint}";
+                        var busRoute = new BusRoute(text, routeResponse.InboundBusStops, null);
                         SearchResultList.Add(new SearchResult(text, busRoute, 0, 0));
 
-                        endPoint = response2.OutboundBusStops.LastOrDefault()?.Name;
-                        text = $"Route {response2.BusRoute} towards {endPoint}";
-                        busRoute = new BusRoute(text, response2.OutboundBusStops, null);
+                        endPoint = routeResponse.OutboundBusStops.LastOrDefault()?.Name;
+                        text = $"Route {routeResponse.BusRoute} towards {endPoint}";
+                        busRoute = new BusRoute(text, routeResponse.OutboundBusStops, null);
                         SearchResultList.Add(new SearchResult(text, busRoute, 0, 0));
 
                         StatusMessage = "Please select a bus route.";
                     }
                     break;
                 case EnumSearchType.BusStopCode:
-                    var response3 = await _busesDueService.SearchBusStopAsync(searchText);
-                    if (response3.Result == EnumResponseResult.Success && response3.SearchResults != null)
+                    var busStopResponse = await _busesDueService.SearchBusStopAsync(searchText);
+                    if (busStopResponse.Result == EnumResponseResult.Success && busStopResponse.SearchResults != null)
                     {
-                        foreach (var searchResult in response3.SearchResults)
+                        foreach (var searchResult in busStopResponse.SearchResults)
                             SearchResultList.Add(searchResult);
 
                         StatusMessage = "Bus stop found.";

@@ -29,9 +29,9 @@ namespace BusesDue.ServiceAgents.DataSources
                 WebApiClientHelper webApiClientHelper = new WebApiClientHelper();
                 // The same tick value goes into both the "ts" and "an" headers, so each request
                 // carries a matching pair.
-                var an = DateTime.Now.Ticks.ToString();
-                webApiClientHelper.AddRequestHeader("ts", an);
-                webApiClientHelper.AddRequestHeader("an", $"BusesDue{an}");
+                var ticks = DateTime.Now.Ticks.ToString();
+                webApiClientHelper.AddRequestHeader("ts", ticks);
+                webApiClientHelper.AddRequestHeader("an", $"BusesDue{ticks}");
                 webApiClientHelper.AddRequestHeader("version", "1");
                 T response = await webApiClientHelper.GetRequest<T>(url).ConfigureAwait(false);
                 // A server validation message takes priority over the generic Message check;
