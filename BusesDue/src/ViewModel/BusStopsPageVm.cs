@@ -176,10 +176,7 @@ namespace BusesDue.ViewModel
                 StatusMessage = "Loading bus stops...";
                 _alertService.ShowToastShort(this.StatusMessage);
 
-                var latitude = position.Latitude;
-                var longitude = position.Longitude;
-
-                BusStopsResponse response = await _busesDueService.GetNearestBusStopsAsync(latitude, longitude, NumberOfStopsOnMap);
+                BusStopsResponse response = await _busesDueService.GetNearestBusStopsAsync(position.Latitude, position.Longitude, NumberOfStopsOnMap);
                 IEnumerable<BusStopMarkerControlVm> vms = response.BusStops.Select(bs => new BusStopMarkerControlVm(bs, true));
                 // The list is rebuilt rather than merged, so stops from any earlier load are
                 // dropped.
