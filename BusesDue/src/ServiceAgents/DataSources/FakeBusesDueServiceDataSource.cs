@@ -180,7 +180,7 @@ namespace BusesDue.ServiceAgents.DataSources
         #region Searching
         /// <summary>
         /// Returns two inbound and two outbound stops; both lists are non-empty, so the route
-        /// search can call Last() on each.
+        /// search finds an end point for each.
         /// </summary>
         public Task<BusRouteResponse> GetBusRoute(string busRoute)
         {
